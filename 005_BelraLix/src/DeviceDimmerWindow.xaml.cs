@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using Commun;
+using System.Windows.Threading;
+using System.Threading;
+using Data;
+
+namespace BelraLix
+{
+    /// <summary>
+    /// DeviceDimmerWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class DeviceDimmerWindow : Window
+    {
+        private const Int32 WM_NCHITTEST = 0x0084;
+        private const double BorderWidth = 4;
+        public enum HitTest : int
+        {
+            HTERROR = (-2),
+            HTTRANSPARENT = (-1),
+            HTNOWHERE = 0,
+            HTCLIENT = 1,
+            HTCAPTION = 2,
+            HTSYSMENU = 3,
+            HTGROWBOX = 4,
+            HTSIZE = HTGROWBOX,
+            HTMENU = 5,
+            HTHSCROLL = 6,
+            HTVSCROLL = 7,
+            HTMINBUTTON = 8,
+            HTMAXBUTTON = 9,
+            HTLEFT = 10,
+            HTRIGHT = 11,
+            HTTOP = 12,
+            HTTOPLEFT = 13,
+            HTTOPRIGHT = 14,
+            HTBOTTOM = 15,
+            HTBOTTOMLEFT = 16,
+            HTBOTTOMRIGHT = 17,
+            HTBORDER = 18,
+            HTREDUCE = HTMINBUTTON,
+            HTZOOM = HTMAXBUTTON,
+            HTSIZEFIRST = HTLEFT,
+            HTSIZELAST = HTBOTTOMRIGHT,
+            HTOBJECT = 19,
+            HTCLOSE = 20,
+            HTHELP = 21,
+        }
+
+        private Color _SelectedColor;
+        public DeviceDimmerWindow()
+        {
+            InitializeComponent();
+        }
+
+        public DeviceDimmerWindow(DeviceEntity deviceEntity)
+        {
+            InitializeComponent();
+            _deviceEntity = deviceEntity;
+
+            btnCommand9.ButtonStyle = ButtonStyle.大图片;
+            btnCommand9.ButtonStyle = ButtonStyle.无背景图片;
+            btnCommand9.image1.Width = 84;
+            btnCommand9.image1.Height = 84;
+            btnCommand9.Clicked += new RoutedEventHandler(btnCommand_Clicked);
+
+            CommandEntity cmdEntity = _deviceEntity.CommandList.FirstOrDefault(ss => ss.CommandValue != "0");
+            if (cmdEntity != null)
+            {
+                // Convert.ToInt32 throws if the command value is not a decimal integer. The
+                // constructor does not catch it.
+                int ii = Convert.ToInt32(cmdEntity.CommandValue);
+                Color myColor = new Color();
+                myColor.A = 255;
+                // The stored value packs B in bits 16-23, R in 8-15 and G in 0-7, not in RGB
+                // order. ShowColor must keep the same layout.
+                myColor.B = (byte)(((ii) >> 16) & 0xFF);
+                myColor.R = (byte)(((ii) >> 8) & 0xFF);
+                myColor.G = (byte)((ii) & 0xFF);
+                gridColor.Background = new SolidColorBrush(myColor);
+                _SelectedColor = myColor;
+            }
+        }
+
+        void btnCommand_Clicked(object sender, RoutedEventArgs e)
+        {
+            DeviceButtonControl button = sender as DeviceButtonControl;
+            if (button == null) return;
+            CommandEntity cmd = _deviceEntity.CommandList.FirstOrDefault(ss => ss.CommandValue == button.CommandValue);
+            ExcuteCommand(cmd);
+        }
+
+        /// <summary>
+        /// 执行命令
+        /// </summary>
+        /// <param name="cmd"></param>
+        private void ExcuteCommand(CommandEntity cmd)
+        {
+            if (cmd == null) return;
+            try
+            {
+                var cmdString = CommandHelper.GenerateDeviceCommandString(_deviceEntity, cmd);
+                SocketAsyncEventArgs args = new SocketAsyncEventArgs();
+                args.Completed +=
+                    sae =>
+                    {
+                        if (args.Error == null)
+                        {
+                            // The completion can run off the UI thread, so message display and
+                            // state update are posted to the dispatcher.
+                            Dispatcher.BeginInvoke(new ThreadStart(() =>
+                            {
+                                string receiptMessage = args.Data.ToString();
+                                string mes = string.Format(
+                                    App.Resource("Exec") + " {0}-{1}-{2}" + App.Resource("Command") + ",{3}。",
+                                    _deviceEntity.AreaName, _deviceEntity.DeviceName,
+                                    cmd.CommandDisplayName,
+                                    CommandHelper2.ReceiptMessageConverter(receiptMessage));
+                                MainWindow.ShowMessage(mes);
+                                // The device state changes only when the converted receipt matches
+                                // the MessageDic1 resource, ignoring case. Other replies are only
+                                // shown.
+                                if (App.Resource("MessageDic1").Equals(
+                                    CommandHelper2.ReceiptMessageConverter(receiptMessage),
+                                    StringComparison.OrdinalIgnoreCase))
+                                {
+                                    _deviceEntity.State = cmd.CommandValue;
+                                }
+                            }));
+                        }
+                        else
+                        {
+                            MainWindow.ShowMessage(args.Error.Message);
+                        }
+                    };
+                commonHelper.SendAsync(cmdString, args);
+            }
+            catch (Exception msg)
+            {
+                // This catches only failures while building or starting the send. Exceptions
+                // inside the completion callback do not reach it.
+                MessageBox.Show(msg.Message);
+            }
+        }
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            var hwndTarget = PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource;
+            if (hwndTarget != null)
+            {
+                hwndTarget.AddHook(this.WndProc);
+            }
+        }
+
+        private CommonHelper commonHelper = CommonHelper.Create();
+        private DeviceEntity _deviceEntity = new DeviceEntity();
+        private List<string> _ExistsCommandValue = new List<string>();
+
+        private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        {
+            // Left is tested before right, and top before bottom. A point near a corner resizes
+            // horizontally only.
+            if (msg == WM_NCHITTEST)
+            {
+                int xPos = DeviceDimmerWindow.GET_X_LPARAM(lParam.ToInt32());
+                int yPos = DeviceDimmerWindow.GET_Y_LPARAM(lParam.ToInt32());
+                double dgap = xPos - this.Left;
+                if (dgap < BorderWidth)
+                {
+                    handled = true;
+                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTLEFT);
+                    return handle;
+                }
+                dgap = xPos - this.Left - this.Width;
+                if (Math.Abs(dgap) < BorderWidth)
+                {
+                    handled = true;
+                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTRIGHT);
+                    return handle;
+                }
+                dgap = yPos - this.Top;
+                if (dgap < BorderWidth)
+                {
+                    handled = true;
+                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTTOP);
+                    return handle;
+                }
+                dgap = yPos - this.Top - this.Height;
+                if (Math.Abs(dgap) < BorderWidth)
+                {
+                    handled = true;
+                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTBOTTOM);
+                    return handle;
+                }
+            }
+
+            // handled stays false here, so WPF and the default window procedure still process the
+            // message.
+            return System.IntPtr.Zero;
+        }
+
+        public static int GET_X_LPARAM(int lParam)
+        {
+            // The low word of lParam holds the screen x coordinate.
+            return lParam & 0xFFFF;
+        }
+
+        public static int GET_Y_LPARAM(int lParam)
+        {
+            // The high word holds y. The arithmetic shift keeps its sign.
+            return lParam >> 16;
+        }
+
+        private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                // DragMove throws InvalidOperationException unless the left button is down. The
+                // empty catch swallows that.
+                this.DragMove();
+            }
+            catch
+            {
+            }
+        }
+
+        private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            this.Close();
+        }
+
+        private void imgColorPicker_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Color selectedColor = imgColorPicker.SelectedColor;
+            _SelectedColor = selectedColor;
+            ShowColor(_SelectedColor);
+        }
+
+        private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Border border = sender as Border;
+            if (border == null) return;
+            // A SolidColorBrush's ToString yields a "#AARRGGBB" string, which ColorConverter turns
+            // back into a Color.
+            Color myColor = (Color)ColorConverter.ConvertFromString(border.Background.ToString());
+            _SelectedColor = myColor;
+            ShowColor(_SelectedColor);
+        }
+
+        private void sliderOpacity_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            // _SelectedColor holds the unscaled colour. Moving the slider back restores the full
+            // colour instead of compounding the scaling.
+            ShowColor(_SelectedColor);
+        }
+
+        private void ShowColor(Color color)
+        {
+            Int32 a = (Int32)sliderOpacity.Value;
+            // Each channel is scaled by (100 - a) / 100, with the slider giving a from 0 to 100. B
+            // goes to bits 16-23, R to 8-15 and G to 0-7. For example, B=200 with a=50 gives
+            // 200*65536*50/100 = 6553600, which is B=100. The largest term, 255*65536*100, still
+            // fits in Int32.
+            int ii = color.B * (int)(Math.Pow(2, 16)) * (100-a)/100 + color.R * (int)(Math.Pow(2, 8)) * (100 - a) / 100 + color.G * (int)(Math.Pow(2, 0)) * (100 - a) / 100;
+            // The colour command is the first one whose value is not "0". Writing "0" here means
+            // later lookups skip this command.
+            CommandEntity cmdEntity = _deviceEntity.CommandList.FirstOrDefault(ss => ss.CommandValue != "0");
+            if (cmdEntity != null)
+            {
+                cmdEntity.CommandValue = ii.ToString();
+                // This sends a command to the device on every slider step and every colour pick,
+                // not only on confirmation.
+                ExcuteCommand(cmdEntity);
+            }
+
+            Color myColor = new Color();
+            myColor.A = 255;
+            myColor.B = (byte)(((ii) >> 16) & 0xFF);
+            myColor.R = (byte)(((ii) >> 8) & 0xFF);
+            myColor.G = (byte)((ii) & 0xFF);
+            gridColor.Background = new SolidColorBrush(myColor);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+
+namespace BelraLix
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindowViewModel ViewModel { get; private set;}
+        public MainWindow()
+        {
+            InitializeComponent();
+            // The view model is built with this window, then becomes the binding source.
+            ViewModel = new MainWindowViewModel(this);
+            this.DataContext = ViewModel;
+        }
+    }
+}
