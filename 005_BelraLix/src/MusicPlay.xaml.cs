@@ -11,8 +11,6 @@ using System.Threading;
 using System.IO;
 using Commun;
 using System.Text.RegularExpressions;
-using Data.JobAccess;
-using Data.UserAccess;
 using Data;
 
 namespace BelraLix

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using BelraLix.Data;
+using Data;
 using System.Text.RegularExpressions;
 using System.IO;
 

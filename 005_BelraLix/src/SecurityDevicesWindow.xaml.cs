@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Data.Entities;
 using Commun;
-using Data.Utilis;
 using System.Threading;
 namespace BelraLix
 {
