@@ -73,6 +73,16 @@ namespace Commun
         /// </summary>
         public event ReceivedEventHandler ReceivedEvent;
 
+        /// <summary>
+        /// 设备状态处理: the pushed "id:value;..." list
+        /// </summary>
+        public delegate void ReceiveStatueData(string Message);
+
+        /// <summary>
+        /// 设备状态事件: raised when the host pushes "*STATE*id:value;...#" after a state change.
+        /// </summary>
+        public event ReceiveStatueData ReceiveStatueDataEvent;
+
         #endregion 字段
 
         /// <summary>
@@ -320,10 +330,19 @@ namespace Commun
                             result = System.Text.Encoding.UTF8.GetString(resultBuffer);
 
                             OnReceivedEvent(result);
+                            // A state push is no reply, so it completes no pending args.
+                            if (result.StartsWith("*STATE*"))
+                            {
+                                ReceiveStatueData handler = ReceiveStatueDataEvent;
+                                if (handler != null)
+                                {
+                                    handler(result.Replace("*STATE*", "").Replace("#", ""));
+                                }
+                            }
                             // Only the send that most recently stored its args is completed by the
                             // next reply. A second SendAsync before a reply arrives replaces the
                             // first args, and the first one never completes.
-                            if (_isRevice && _socketAsyncEventArgs != null)
+                            else if (_isRevice && _socketAsyncEventArgs != null)
                             {
                                 // Completed handlers run on the receive thread, so a slow handler
                                 // delays reading the next reply.

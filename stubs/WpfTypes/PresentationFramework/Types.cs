@@ -7,5 +7,9 @@ namespace System.Windows
 {
     public class Application
     {
+        // Commun's MessageDic reads resources through these; no application runs under the tests.
+        public static Application Current { get { return null; } }
+
+        public object TryFindResource(object resourceKey) { return null; }
     }
 }
