@@ -222,7 +222,7 @@ namespace BelraLix
                 #endregion
 
 
-                var requestByte = CommandHelper.accessCommand(1, curDeviceId, "CHECK", curUserName, App.MD5Encrypt(curPassword), 0);
+                var requestByte = CommandHelper.accessCommand(1, curDeviceId, "CHECK", curUserName, Commons.MD5Encrypt(curPassword), 0);
                 var responseResult = TcpService.RequestData(App.ParameterHelper.HostIP, App.ParameterHelper.HostPort, requestByte);
 
                 if (!responseResult.Result)

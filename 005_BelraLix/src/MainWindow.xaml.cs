@@ -15,5 +15,13 @@ namespace BelraLix
             ViewModel = new MainWindowViewModel(this);
             this.DataContext = ViewModel;
         }
+
+        /// <summary>
+        /// 在主窗体上弹出提示消息
+        /// </summary>
+        public static void ShowMessage(string message)
+        {
+            new BelraLix.ShowMessage(message) { Owner = App.CurrentMainWindow }.ShowDialog();
+        }
     }
 }

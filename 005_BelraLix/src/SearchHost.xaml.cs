@@ -1,6 +1,5 @@
 using Commun;
 using Data;
-using ImageCutting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -363,7 +362,7 @@ namespace BelraLix
                    }));
 
                    //首先登陆指令
-                   string accessCommand = CommandHelper.accessCommand(1, masterEntity.IMEI, "CHECK", account, App.MD5Encrypt(password), 0);
+                   string accessCommand = CommandHelper.accessCommand(1, masterEntity.IMEI, "CHECK", account, Commons.MD5Encrypt(password), 0);
                    StringResult result = TcpService.RequestData(App.ParameterHelper.HostIP, App.ParameterHelper.HostPort, accessCommand);
                    if (!result.Result)
                    {
@@ -385,7 +384,7 @@ namespace BelraLix
                                 this.Dispatcher.Invoke(new Action(()=>{
                                     updateCode = string.Format("*HA*V{0}*SET*{1}*CLIENT*{2}*{3}*{4}*{5}*{6}*{7}*{8}#",
                                                   1, tb_host_imei.Text, this.tb_host_ip.Text, this.tb_host_subnet.Text, this.tb_host_gateway.Text,
-                                                  this.tb_host_dns1.Text, this.tb_host_port.Text, this.account.Text, App.MD5Encrypt(this.password.Password));
+                                                  this.tb_host_dns1.Text, this.tb_host_port.Text, this.account.Text, Commons.MD5Encrypt(this.password.Password));
                                 }));
                                 
                                 if(string.IsNullOrEmpty(updateCode))
