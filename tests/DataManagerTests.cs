@@ -100,7 +100,7 @@ namespace BelraLix.Tests
             Assert.Equal("Mute", DataManager.GetCommandEntityList(" And DeviceTypeID=41", "").Single().CommandDisplayName);
             Assert.Equal(1, DataManager.DeleteCommandEntity(mute.CommandTypeID));
             Assert.Equal(0, DataManager.DeleteCommandEntityList(1));
-            Assert.Equal(2, DataManager.GetCommandEntityList("", "").Count);
+            Assert.Equal(5, DataManager.GetCommandEntityList("", "").Count);
 
             Assert.Equal("3", DataManager.GetCommandValueForIR(new List<string> { "1", "2", "4" }));
             Assert.Equal("1", DataManager.GetCommandValueForIR(new List<string>()));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data;
 using System.Data.SQLite;
 using System.Linq;
@@ -155,13 +156,16 @@ namespace Data
         private static readonly string[] DeviceColumns = { "DeviceName", "AreaID", "DeviceTypeID", "Index", "Enabled", "ImgIco", "Addr", "IrdaID", "IrdaModule" };
 
         /// <summary>
-        /// Devices with their area and type names; wherestr may name Devices' columns bare or as
-        /// Devices.Column.
+        /// Devices with their area and type names, each with its type's commands in CommandList;
+        /// wherestr may name Devices' columns bare or as Devices.Column.
         /// </summary>
         public static List<DeviceEntity> GetDeviceEntityList(string wherestr, string sortstr)
         {
-            return Select<DeviceEntity>("Devices.*, (select AreaName from Area where Area.AreaID=Devices.AreaID) as AreaName, " +
+            List<DeviceEntity> devices = Select<DeviceEntity>("Devices.*, (select AreaName from Area where Area.AreaID=Devices.AreaID) as AreaName, " +
                 "(select DeviceTypeName from DeviceType where DeviceType.ID=Devices.DeviceTypeID) as DeviceTypeName from Devices", wherestr, sortstr, "[Index]");
+            foreach (DeviceEntity device in devices)
+                device.CommandList = new ObservableCollection<CommandEntity>(Query<CommandEntity>("select " + CommandFrom + " where DeviceTypeID=@id order by [Index]", new SQLiteParameter("@id", device.DeviceTypeID)));
+            return devices;
         }
 
         public static int InsertDeviceEntity(DeviceEntity entity)
@@ -206,9 +210,11 @@ namespace Data
 
         private static readonly string[] CommandColumns = { "DeviceTypeID", "CommandName", "CommandDisplayName", "CommandTypeValue", "Index", "Enabled", "ImgIco" };
 
+        private const string CommandFrom = "Command.*, (select DeviceTypeName from DeviceType where DeviceType.ID=Command.DeviceTypeID) as DeviceTypeName from Command";
+
         public static List<CommandEntity> GetCommandEntityList(string wherestr, string sortstr)
         {
-            return Select<CommandEntity>("Command.*, (select DeviceTypeName from DeviceType where DeviceType.ID=Command.DeviceTypeID) as DeviceTypeName from Command", wherestr, sortstr, "[Index]");
+            return Select<CommandEntity>(CommandFrom, wherestr, sortstr, "[Index]");
         }
 
         public static int InsertCommandEntity(CommandEntity entity)

@@ -47,4 +47,5 @@ insert into [DeviceType] ([ID], [DeviceTypeName], [DeviceGRPID], [Index], [ImgIc
 (11, '开关', 1, 1, ''), (13, '调光灯', 1, 2, ''), (15, '彩灯', 1, 3, ''), (31, '窗帘', 2, 1, ''), (63, '背景音乐', 3, 1, ''),
 (50, '网络摄像头', 5, 1, ''), (6, '红外遥控', 6, 1, ''), (41, '电视', 6, 2, ''), (42, '空调', 6, 3, ''), (43, 'DVD', 6, 4, '');
 insert into [Command] ([DeviceTypeID], [CommandName], [CommandDisplayName], [CommandTypeValue], [Index]) values
-(11, 'ON', '开', '255', 1), (11, 'OFF', '关', '0', 2);
+(11, 'ON', '开', '255', 1), (11, 'OFF', '关', '0', 2),
+(31, 'OPEN', '开', '255', 1), (31, 'STOP', '停', '128', 2), (31, 'CLOSE', '关', '0', 3);
