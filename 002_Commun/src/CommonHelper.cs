@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Data;
 
 namespace Commun
 {
@@ -21,30 +22,30 @@ namespace Commun
         private string _IntranetIP;
 
         /// <summary>
-        /// 内网IP地址
+        /// 内网IP地址; unset, the address and ports are the ones stored in Parameters (login, settings)
         /// </summary>
-        public string IntranetIP { get { return _IntranetIP; } set { _IntranetIP = value; } }
+        public string IntranetIP { get { return _IntranetIP ?? ParameterTableHelper.GetParaValue("IntranetIP"); } set { _IntranetIP = value; } }
 
         private string _OuterNetIP;
 
         /// <summary>
         /// 外网IP地址
         /// </summary>
-        public string OuterNetIP { get { return _OuterNetIP; } set { _OuterNetIP = value; } }
+        public string OuterNetIP { get { return _OuterNetIP ?? ParameterTableHelper.GetParaValue("OuterNetIP"); } set { _OuterNetIP = value; } }
 
         private int _IntranetPort;
 
         /// <summary>
         /// 内网端口
         /// </summary>
-        public int IntranetPort { get { return _IntranetPort; } set { _IntranetPort = value; } }
+        public int IntranetPort { get { return _IntranetPort > 0 ? _IntranetPort : int.Parse(ParameterTableHelper.GetParaValue("IntranetPort")); } set { _IntranetPort = value; } }
 
         private int _OuterNetPort;
 
         /// <summary>
         /// 外网端口
         /// </summary>
-        public int OuterNetPort { get { return _OuterNetPort; } set { _OuterNetPort = value; } }
+        public int OuterNetPort { get { return _OuterNetPort > 0 ? _OuterNetPort : int.Parse(ParameterTableHelper.GetParaValue("OuterNetPort")); } set { _OuterNetPort = value; } }
 
         #endregion 属性
 
@@ -156,11 +157,11 @@ namespace Commun
             string IP = string.Empty;
             if (NetMode == 1)
             {
-                IP = _IntranetIP;
+                IP = IntranetIP;
             }
             else if (NetMode == 2)
             {
-                IP = _OuterNetIP;
+                IP = OuterNetIP;
             }
             // Mode 2 treats the value as a host name and uses the first address DNS returns. Mode
             // 1 requires a literal IP string, and any other mode parses an empty string, which
@@ -182,11 +183,11 @@ namespace Commun
         {
             if (NetMode == 1)
             {
-                return _IntranetPort;
+                return IntranetPort;
             }
             else if (NetMode == 2)
             {
-                return _OuterNetPort;
+                return OuterNetPort;
             }
             else
             {
