@@ -2,6 +2,7 @@
 // the commands it gets, and each reply in the shape the program's screens read.
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -151,6 +152,7 @@ namespace HostDevice
                     return Evl(PlainUser(a));
                 case "DEVICE":
                     int id = int.Parse(a[2]);
+                    if (!Knows(int.Parse(a[0]), id)) return head + "*" + string.Join("*", a) + "*ERR#";
                     if (SetDevice(int.Parse(a[0]), id, int.Parse(a[3]).ToString())) push = string.Format("*STATE*{0}:{1}#", id, a[3]);
                     return head + "*" + string.Join("*", a) + "*OK#";
                 case "STATE":
@@ -319,6 +321,23 @@ namespace HostDevice
                     return "OK";
             }
             return "ERR";
+        }
+
+        /// <summary>
+        /// Whether the uploaded database holds the device in that area (read at each command, so an
+        /// upload counts at once; a missing file knows none).
+        /// </summary>
+        private bool Knows(int area, int id)
+        {
+            if (string.IsNullOrEmpty(options.Database)) return true;
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + options.Database + ";FailIfMissing=True"))
+            using (SQLiteCommand command = new SQLiteCommand("select count(*) from Devices where ID=@id and AreaID=@area", connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("@id", id);
+                command.Parameters.AddWithValue("@area", area);
+                return Convert.ToInt64(command.ExecuteScalar()) > 0;
+            }
         }
 
         private bool SetDevice(int area, int id, string value)

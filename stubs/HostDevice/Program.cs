@@ -24,6 +24,9 @@ namespace HostDevice
         /// <summary>The program version the update check offers, with the package it serves.</summary>
         public string Version = "";
         public string Package = "";
+        /// <summary>The database the program uploads (FTP, then DATABASE UPLOAD): DEVICE knows only
+        /// its Devices. Empty knows every device.</summary>
+        public string Database = "";
 
         public static HostOptions Parse(string[] args)
         {
@@ -42,6 +45,7 @@ namespace HostDevice
                     case "--music": options.Music = value; break;
                     case "--version": options.Version = value; break;
                     case "--package": options.Package = value; break;
+                    case "--database": options.Database = value; break;
                     default: throw new ArgumentException("unknown argument " + args[i]);
                 }
             }

@@ -10,4 +10,5 @@ FTP_DIR="${FTP_DIR:-$(mktemp -d)}"
 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p "${FTP_PORT:-21}" -u "${FTP_USER:-admin}" -P "${FTP_PASSWORD:-admin}" -w -d "$FTP_DIR" &
 FTP_PID=$!
 trap 'kill $FTP_PID' EXIT
-mono bin/Debug/HostDevice.exe "$@"
+# The program uploads its database (db\zjdata) to FTP_DIR; the stand-in knows the devices in it.
+mono bin/Debug/HostDevice.exe --database "$FTP_DIR/zjdata" "$@"
