@@ -308,7 +308,7 @@ namespace BelraLix
 
         private bool CheckMusicFileName(String fileName)
         {
-            var reg = new Regex(@"^.+\.(mp4)|(mp3)|(mva)$ ");
+            var reg = new Regex(@"^.+\.(mp4|mp3|mva)$");
             var returnValue = reg.Match(fileName.ToLower());
             return returnValue.Success;
         }

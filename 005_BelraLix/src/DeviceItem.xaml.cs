@@ -84,6 +84,7 @@ namespace BelraLix
             // it is added. This keeps exactly one icon handler attached per entity.
             DeviceEntity.PropertyChanged -= new PropertyChangedEventHandler(DeviceEntity_PropertyChanged);
             DeviceEntity.PropertyChanged += new PropertyChangedEventHandler(DeviceEntity_PropertyChanged);
+            wpCommand.Children.Clear();
 
             // Device types 2, 13, 14, 15 and 31 get a 0–255 level slider. All other types get one
             // button per enabled command.
@@ -139,6 +140,7 @@ namespace BelraLix
                 sp.Children.Add(txt);
                 sp.Children.Add(slider);
                 sp.Children.Add(txt2);
+                wpCommand.Children.Add(sp);
 
             }
             else
@@ -158,6 +160,7 @@ namespace BelraLix
                             btn2.Margin = new Thickness(3);
                             btn2.Click += new RoutedEventHandler(btn2_Click);
                             btn2.Tag = DeviceEntity;
+                            wpCommand.Children.Add(btn2);
                             break;
                         }
 
@@ -170,6 +173,7 @@ namespace BelraLix
                         btn.ToolTip = temp.CommandDisplayName;
 
                         btn.Click += new RoutedEventHandler(btn_Click);
+                        wpCommand.Children.Add(btn);
                     }
                 }
             }
