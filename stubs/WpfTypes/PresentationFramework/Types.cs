@@ -12,4 +12,9 @@ namespace System.Windows
 
         public object TryFindResource(object resourceKey) { return null; }
     }
+
+    // App.CurrentMainWindow's type.
+    public class Window
+    {
+    }
 }
