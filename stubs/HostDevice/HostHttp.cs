@@ -22,7 +22,7 @@ namespace HostDevice
     {
         private readonly HostOptions options;
         private readonly HostState state;
-        private HttpListener listener;
+        private TcpListener listener;
         private int port;
         private Thread loop;
 
@@ -33,50 +33,43 @@ namespace HostDevice
         }
 
         /// <summary>
-        /// Port 0 takes a free port; returns the port.
+        /// Port 0 takes a free port; returns the port. A plain socket server rather than
+        /// HttpListener: Mono's listener refuses the program's body-less POST (411).
         /// </summary>
         public int Start(int port)
         {
-            if (port == 0)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            this.port = port;
-            listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
+            this.port = ((IPEndPoint)listener.LocalEndpoint).Port;
             loop = new Thread(Loop) { IsBackground = true };
             loop.Start();
-            return port;
+            return this.port;
         }
 
-        /// <summary>
-        /// Waits for the loop: under Mono a listener left behind crashes the tests' domain unload.
-        /// </summary>
         public void Stop()
         {
             listener.Stop();
-            listener.Close();
             loop.Join();
         }
 
         private void Loop()
         {
-            while (listener.IsListening)
+            while (true)
             {
+                TcpClient client;
                 try
                 {
-                    HttpListenerContext context = listener.GetContext();
-                    try
+                    client = listener.AcceptTcpClient();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                try
+                {
+                    using (client)
                     {
-                        Answer(context.Request, context.Response);
-                    }
-                    finally
-                    {
-                        context.Response.Close();
+                        Answer(client.GetStream());
                     }
                 }
                 catch (Exception)
@@ -85,26 +78,38 @@ namespace HostDevice
             }
         }
 
-        private void Answer(HttpListenerRequest request, HttpListenerResponse response)
+        /// <summary>
+        /// Reads the request line and headers (a body, if any, is not needed) and answers once.
+        /// </summary>
+        private void Answer(NetworkStream stream)
         {
-            string path = request.Url.AbsolutePath;
-            bool package = File.Exists(options.Package);
-            if (path == "/cgi-bin/main.cgi" && request.QueryString["cmd"] == "musicget")
+            StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+            string[] requestLine = (reader.ReadLine() ?? "").Split(' ');
+            string range = "";
+            for (string line = reader.ReadLine(); !string.IsNullOrEmpty(line); line = reader.ReadLine())
             {
-                Text(response, JsonConvert.SerializeObject(state.Songs().Select(s => new { name = s })));
+                if (line.StartsWith("Range:", StringComparison.OrdinalIgnoreCase))
+                    range = line.Substring(6).Trim();
             }
-            else if (path.StartsWith("/update") && package && Newer(request.RawUrl))
+            string rawUrl = requestLine.Length > 1 ? requestLine[1] : "/";
+            string path = rawUrl.Split('?')[0];
+            bool package = File.Exists(options.Package);
+            if (path == "/cgi-bin/main.cgi" && rawUrl.Contains("cmd=musicget"))
+            {
+                Text(stream, JsonConvert.SerializeObject(state.Songs().Select(s => new { name = s })));
+            }
+            else if (path.StartsWith("/update") && package && Newer(rawUrl))
             {
                 string url = "http://127.0.0.1:" + port + "/download/" + Path.GetFileName(options.Package);
-                Text(response, JsonConvert.SerializeObject(new { data = new { downLoadUrl = url } }));
+                Text(stream, JsonConvert.SerializeObject(new { data = new { downLoadUrl = url } }));
             }
             else if (path == "/download/" + Path.GetFileName(options.Package) && package)
             {
-                Download(request, response);
+                Download(stream, range);
             }
             else
             {
-                response.StatusCode = 404;
+                Write(stream, "404 Not Found", "", new byte[0], 0);
             }
         }
 
@@ -119,37 +124,38 @@ namespace HostDevice
             return asked.Success && int.TryParse(parts[parts.Length - 1], out mine) && mine > int.Parse(asked.Value);
         }
 
-        private static void Text(HttpListenerResponse response, string json)
+        private static void Text(Stream stream, string json)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(json);
-            response.ContentType = "application/json; charset=utf-8";
-            response.ContentLength64 = bytes.Length;
-            response.OutputStream.Write(bytes, 0, bytes.Length);
+            Write(stream, "200 OK", "Content-Type: application/json; charset=utf-8\r\n", Encoding.UTF8.GetBytes(json), 0);
         }
 
         /// <summary>
         /// AutoProgram resumes with Range "bytes=N-" and takes 416 as a download already done.
         /// </summary>
-        private void Download(HttpListenerRequest request, HttpListenerResponse response)
+        private void Download(Stream stream, string rangeHeader)
         {
             byte[] file = File.ReadAllBytes(options.Package);
-            int from = 0;
-            Match range = Regex.Match(request.Headers["Range"] ?? "", @"bytes=(\d+)-");
-            if (range.Success)
+            Match range = Regex.Match(rangeHeader, @"bytes=(\d+)-");
+            if (!range.Success)
             {
-                from = int.Parse(range.Groups[1].Value);
-                if (from >= file.Length)
-                {
-                    response.StatusCode = 416;
-                    response.AddHeader("Content-Range", "bytes */" + file.Length);
-                    return;
-                }
-                response.StatusCode = 206;
-                response.AddHeader("Content-Range", string.Format("bytes {0}-{1}/{2}", from, file.Length - 1, file.Length));
+                Write(stream, "200 OK", "Content-Type: application/zip\r\n", file, 0);
+                return;
             }
-            response.ContentType = "application/zip";
-            response.ContentLength64 = file.Length - from;
-            response.OutputStream.Write(file, from, file.Length - from);
+            int from = int.Parse(range.Groups[1].Value);
+            if (from >= file.Length)
+            {
+                Write(stream, "416 Range Not Satisfiable", "Content-Range: bytes */" + file.Length + "\r\n", new byte[0], 0);
+                return;
+            }
+            string contentRange = string.Format("Content-Range: bytes {0}-{1}/{2}\r\n", from, file.Length - 1, file.Length);
+            Write(stream, "206 Partial Content", "Content-Type: application/zip\r\n" + contentRange, file, from);
+        }
+
+        private static void Write(Stream stream, string status, string headers, byte[] body, int from)
+        {
+            byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\n" + headers + "Content-Length: " + (body.Length - from) + "\r\nConnection: close\r\n\r\n");
+            stream.Write(head, 0, head.Length);
+            stream.Write(body, from, body.Length - from);
         }
     }
 }
