@@ -250,7 +250,7 @@ namespace BelraLix.Tests
             DataManager.InsertDetectorEntity(detector);
             detector.Name = "window";
             DataManager.UpdateDetectorEntity(detector);
-            Assert.Equal("window", DbHelper.GetScalarObject("select Name from Detector where ID=" + detector.ID).ObjectValue);
+            Assert.Equal("window", DataManager.GetDetectorList(string.Empty, string.Empty).Single().Name);
             Assert.Equal(1, DataManager.DeleteDetectorEntity(detector.ID));
         }
 

@@ -429,6 +429,16 @@ namespace Data
             return Save("TaskTime", "ID", entity, "TaskID", "compareMode", "Date", "Hour", "Min", "index", "Priority");
         }
 
+        public static int DeleteTaskConditionEntity(int id)
+        {
+            return Delete("TaskCondition", "ID", id);
+        }
+
+        public static int DeleteTaskTimeEntity(int id)
+        {
+            return Delete("TaskTime", "ID", id);
+        }
+
         #endregion
 
         #region 用户和用户组
@@ -544,6 +554,11 @@ namespace Data
         }
 
         private static readonly string[] DetectorColumns = { "Name", "Index", "Enabled", "ImgIco" };
+
+        public static List<DetectorEntity> GetDetectorList(string wherestr, string sortstr)
+        {
+            return Select<DetectorEntity>("* from Detector", wherestr, sortstr, "[Index]");
+        }
 
         public static int InsertDetectorEntity(DetectorEntity entity)
         {

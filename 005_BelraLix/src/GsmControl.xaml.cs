@@ -139,10 +139,11 @@ namespace BelraLix
             args.Completed += (seg) =>
             {
                 // On error the text box is left as it was. Otherwise the marker text and every '#'
-                // are removed from the reply, leaving the number.
+                // are removed from the reply, leaving the number. The reply comes on the receive
+                // thread, so the text box is set through the Dispatcher.
                 if (args.Error == null)
                 {
-                    tbPhone.Text = args.Data.ToString().Replace("*EVLEBEX*", "").Replace("#", "");
+                    Dispatcher.BeginInvoke((Action)(() => tbPhone.Text = args.Data.ToString().Replace("*EVLEBEX*", "").Replace("#", "")));
                 }
             };
 
@@ -193,6 +194,9 @@ namespace BelraLix
                 {
                     if (command.Equals(args.Data.ToString(), StringComparison.OrdinalIgnoreCase))
                     {
+                        // The host took the number: the five numbers, bound to the helper's
+                        // Phone1 to Phone5, are kept in Parameters too.
+                        paramerterHelper.UseChange(9);
                     }
                 }
             };

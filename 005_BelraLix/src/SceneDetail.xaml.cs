@@ -256,8 +256,7 @@ namespace BelraLix
                 return;
             }
 
-            // curModeType changes only through the three tab buttons. Picking a type in
-            // cbbSceneCommandType switches the visible panel but does not change curModeType.
+            // curModeType follows the three tab buttons and the type picked in cbbSceneCommandType.
             if (curModeType == 1)
             {
                 SceneCommandEntity cmd = new SceneCommandEntity();
@@ -521,7 +520,8 @@ namespace BelraLix
         private void cbbSceneCommandType_SelectionChanged(object sender, SelectionChangedEventArgs e) //选择场景中控制类型
         {
             // SelectedValue is a boxed int key, so Equals compares it against the int literals.
-            // Any other value changes nothing.
+            // The chosen type is also the tab Add works on; the keys are only 1 to 3.
+            curModeType = (int)cbbSceneCommandType.SelectedValue;
             if (cbbSceneCommandType.SelectedValue.Equals(1))
             {
                 selectTab(1);

@@ -169,7 +169,9 @@ namespace BelraLix
 
         private void LoadDetector()
         {
-            List<DetectorEntity> list = new List<DetectorEntity>();
+            List<DetectorEntity> list = DataManager.GetDetectorList(string.Empty, string.Empty);
+            // Cleared first, since Loaded fires each time the control re-enters the visual tree.
+            _entityList.Clear();
             list.ForEach(f => _entityList.Add(f));
             // The same collection instance stays bound, so later Add and Remove calls update the
             // ListView directly.

@@ -88,6 +88,16 @@ namespace BelraLix
             cbbType.ItemsSource = dic;
         }
 
+        /// <summary>
+        /// The chosen device's type commands fill its CommandList once, for cbbCommand to list.
+        /// </summary>
+        private void cbbDevice_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            DeviceEntity device = cbbDevice.SelectedItem as DeviceEntity;
+            if (device == null || device.CommandList.Count > 0) return;
+            DataManager.GetCommandEntityList(" And DeviceTypeID=" + device.DeviceTypeID, "").ForEach(device.CommandList.Add);
+        }
+
         private void cbbType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (cbbType.SelectedValue == null) return;

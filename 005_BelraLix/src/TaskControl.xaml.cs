@@ -255,12 +255,12 @@ namespace BelraLix
             //此处返回的是不同线程
             this.Dispatcher.Invoke(new ThreadStart(() =>
             {
-                // Only replies containing "STATE" are handled here; other traffic on the shared
-                // CommonHelper, including the OK replies to on/off commands, is passed over by
-                // this handler.
+                // Only the task state reply ("...*TASK*STATE*...#") is handled here; other traffic
+                // on the shared CommonHelper, including the OK replies to on/off commands and the
+                // devices' "*STATE*id:value#" pushes, is passed over by this handler.
                 if (!string.IsNullOrEmpty(e.ReceivedMessage))
                 {
-                    if (e.ReceivedMessage.Contains("STATE"))
+                    if (e.ReceivedMessage.Contains("TASK*STATE"))
                     {
                         //此处要求回的是任务的状态，当返回值是STATE时
                         if (this.ListTaskEntity != null && this.ListTaskEntity.Count > 0)
