@@ -88,7 +88,7 @@ namespace BelraLix
                     break;
                 case "Funtion":
                     AddLeftMenu(App.Resource("Scene"), _window.sceneControl, null);
-                    AddLeftMenu(App.Resource("Menu_Task_MainWindow"), _window.taskControl, null);
+                    AddLeftMenu(App.Resource("Menu_Task_MainWindow"), _window.taskControl, () => _window.taskControl.RefreshStatus());
                     AddLeftMenu(App.Resource("Menu_Timer_MainWindow"), _window.timerControl, null);
                     break;
                 case "SystemParameter":
