@@ -561,6 +561,8 @@ namespace BelraLix
         /// </summary>
         private void OpenConverGrid()
         {
+            // Every task closed the SQLite helper for the file; it is opened again here.
+            ((Data.SqliteHelper)Data.DataHelper.GetDataHelper()).CanConnection = true;
             this.Dispatcher.Invoke(new Action(() =>
             {
                 this._loadStoryboard.Stop();

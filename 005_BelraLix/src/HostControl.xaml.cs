@@ -238,9 +238,9 @@ namespace BelraLix
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
-             // GetLocalIp can return null or an empty string, and IPAddress.Parse then throws.
-             // This handler has no catch around it.
-             string ip = GetLocalIp();
+             // Aimed by the HostIP/HostSubnetMask parameters (127.0.0.1 here), like Login's search.
+             // GetBroadcastIp gives null when they do not parse; this handler has no catch around it.
+             string ip = App.GetBroadcastIp(8000).Address.ToString();
 
              // The empty datagram gives the socket a local binding before Receive runs on the pool
              // thread. Receive on an unbound UdpClient would fail.
@@ -394,8 +394,8 @@ namespace BelraLix
         {            
             IPEndPoint bdep = new IPEndPoint(IPAddress.Broadcast, 8000);
 
-            // The query goes to the subnet broadcast address from GetLocalIp; bdep is built but
-            // not used.
+            // The query goes to the address btnSearch_Click computed; bdep is built but not
+            // used.
             IPEndPoint ep = new IPEndPoint(IPAddress.Parse(bdIP), 8000);
             byte[] msg = Encoding.UTF8.GetBytes("*HA*V1*ASK*ALL*CLIENT*CRC#");
             client.Send(msg, msg.Length, ep);

@@ -98,7 +98,7 @@ namespace BelraLix
                     AddLeftMenu(App.Resource("Menu_Host_MainWindow"), _window.hostControl, null);
                     break;
                 case "UserCenter":
-                    AddLeftMenu(App.Resource("Menu_User_MainWindow"), _window.userListControl, () => _window.userListControl.LoadData());
+                    AddLeftMenu(App.Resource("Menu_User_MainWindow"), _window.userListControl, () => { _window.userListControl.LoadData(); _window.userListControl.loadUserList(); });
                     AddLeftMenu(App.Resource("Menu_UserGRP_MainWindow"), _window.usergrpListControl, () => _window.usergrpListControl.LoadData());
                     break;
             }

@@ -59,8 +59,8 @@ namespace BelraLix
             userType.Add(0, "用户");
             userType.Add(1, "管理员");
             cbbUserType.ItemsSource = userType;
-            // Each opening preselects the first type and the first group; nothing in this window
-            // binds these choices to the entity.
+            // The first type and group are preselected until DataContext is set; the combos' SelectedValue
+            // bindings then show and change the entity's UserType and GRPID.
             cbbUserType.SelectedIndex = 0;
 
             // Group list comes from the same store as the group list control and fills the combo

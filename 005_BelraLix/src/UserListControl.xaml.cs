@@ -425,8 +425,7 @@ namespace BelraLix
 
                         //在更新服务器端。
                         var paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
-                        // The user type is taken from the clicked row's entity, not from xxentity.
-                        string cmd1 = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "ADD", xxentity.UserName, Commons.MD5Encrypt(xxentity.Password), entity.UserType);
+                        string cmd1 = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "ADD", xxentity.UserName, Commons.MD5Encrypt(xxentity.Password), xxentity.UserType);
                         var _commonHelper1 = CommonHelper.Create();
 
                         SocketAsyncEventArgs args = new SocketAsyncEventArgs();
