@@ -14,30 +14,14 @@ namespace BelraLix.Tests
     /// CommandHelper's requests through TcpService and CommonHelper, answered by the host stand-in
     /// on loopback; replies are read the way the screens read them.
     /// </summary>
-    public class ProtocolTests : IDisposable
+    public class ProtocolTests : HostDeviceTest
     {
-        private const string Imei = "000000000001";
-        private readonly DeviceHost host = new DeviceHost(new HostOptions { TcpPort = 0, UdpPort = 0, HttpPort = 0 });
-
         public ProtocolTests()
         {
             TestDatabase.Execute(
                 "drop table if exists [Parameters]",
                 "create table [Parameters] ([ID] integer primary key autoincrement, [ParaName] varchar(50), [ParaValue] varchar(200), [Enabled] boolean, [Description] varchar(200))",
                 "insert into [Parameters] (ParaName, ParaValue, Enabled) values ('IMEI', '" + Imei + "', 1)");
-            host.Start();
-        }
-
-        public void Dispose()
-        {
-            host.Dispose();
-        }
-
-        private string Request(string message)
-        {
-            StringResult result = TcpService.RequestData("127.0.0.1", host.TcpPort, message);
-            Assert.True(result.Result, result.ErrorMessage);
-            return result.StringValue;
         }
 
         /// <summary>As Login.xaml.cs reads the CHECK reply: field 7 the result, 2 the user, 8 the group.</summary>
