@@ -87,7 +87,7 @@ namespace BelraLix
         private void BtnSearchClick(object sender, RoutedEventArgs e)
         {
             //获取ip地址，发送一次空包，让windows机器进入防火墙判断。
-            string localIp = GetLocalIp();
+            string localIp = App.GetBroadcastIp(8000).Address.ToString();
             client.Send(new byte[0],0,new IPEndPoint(IPAddress.Parse(localIp),8000));
             //发送广播消息开始接收。
             ThreadPool.QueueUserWorkItem((o)=>{
@@ -394,7 +394,7 @@ namespace BelraLix
                                 }
                             
                                 //获取主机ip
-                                string host = GetLocalIp();
+                                string host = App.GetBroadcastIp(8000).Address.ToString();
                                 IPEndPoint ep = new IPEndPoint(IPAddress.Parse(host), 8000);
                                 byte[] data = Encoding.UTF8.GetBytes(updateCode);
                                 client.Send(data, data.Length, ep);
