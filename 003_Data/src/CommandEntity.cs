@@ -3,12 +3,14 @@ using System.ComponentModel;
 namespace Data
 {
     /// <summary>
-    /// One command of a device type; CommandTypeValue is the value sent to the device.
+    /// One command of a device type; CommandTypeValue is the value sent to the device. DeviceID is
+    /// 0 on the type's own commands and the device's ID on the commands a device owns.
     /// </summary>
     public class CommandEntity : INotifyPropertyChanged
     {
         private int _ID;
         private int _DeviceTypeID;
+        private int _DeviceID;
         private string _DeviceTypeName;
         private string _DeviceName;
         private string _CommandName;
@@ -28,6 +30,12 @@ namespace Data
         {
             get { return _DeviceTypeID; }
             set { _DeviceTypeID = value; OnPropertyChanged("DeviceTypeID"); }
+        }
+
+        public int DeviceID
+        {
+            get { return _DeviceID; }
+            set { _DeviceID = value; OnPropertyChanged("DeviceID"); }
         }
 
         public string DeviceTypeName

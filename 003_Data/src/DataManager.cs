@@ -175,11 +175,14 @@ namespace Data
         }
 
         /// <summary>
-        /// Deletes the device with its scene commands and task conditions, as the device list does.
+        /// Deletes the device with its scene commands and task conditions, as the device list does,
+        /// and with its own commands, combined commands, camera settings and lock users.
         /// </summary>
         public static int DeleteDeviceEntity(int id)
         {
-            return Execute(id, "delete from Devices where ID=@id", "delete from SceneCommands where DeviceID=@id", "delete from TaskCondition where DevID=@id");
+            return Execute(id, "delete from Devices where ID=@id", "delete from SceneCommands where DeviceID=@id", "delete from TaskCondition where DevID=@id",
+                "delete from Command where DeviceID=@id", "delete from ComcmdDetail where ComCmdID in (select ID from Comcmd where DevID=@id)",
+                "delete from Comcmd where DevID=@id", "delete from IPVideoMonitor where DeviceID=@id", "delete from LockUser where LockDevID=@id");
         }
 
         /// <summary>
@@ -204,7 +207,7 @@ namespace Data
 
         #region 命令
 
-        private static readonly string[] CommandColumns = { "DeviceTypeID", "CommandName", "CommandDisplayName", "CommandTypeValue", "Index", "Enabled", "ImgIco" };
+        private static readonly string[] CommandColumns = { "DeviceTypeID", "DeviceID", "CommandName", "CommandDisplayName", "CommandTypeValue", "Index", "Enabled", "ImgIco" };
 
         public static List<CommandEntity> GetCommandEntityList(string wherestr, string sortstr)
         {
@@ -235,6 +238,32 @@ namespace Data
         public static int DeleteCommandEntityList(int deviceID)
         {
             return Delete("Command", "DeviceID", deviceID);
+        }
+
+        /// <summary>
+        /// Stores the device's CommandList as its own commands once DeleteCommandEntityList has
+        /// removed the old rows (a row it owned comes back under its ID, which combined commands
+        /// and scenes name), then its combined commands with their steps.
+        /// </summary>
+        public static void SaveDeviceCommands(DeviceEntity device)
+        {
+            foreach (CommandEntity command in device.CommandList)
+            {
+                bool owned = command.ID > 0 && command.DeviceID == device.ID;
+                command.DeviceID = device.ID;
+                Insert("Command", "ID", command, owned ? CommandColumns.Concat(new[] { "ID" }).ToArray() : CommandColumns);
+            }
+            foreach (ComcmdEntity comcmd in device.ListComcmd)
+            {
+                comcmd.DevID = device.ID;
+                InsertOrUpdateComcmdEntity(comcmd);
+                foreach (ComcmdDetailEntity step in comcmd.ListComcmdDetail)
+                {
+                    step.ComCmdID = comcmd.ID;
+                    step.DevID = device.ID;
+                    InsertOrUpdateComcmdDetailEntity(step);
+                }
+            }
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using Data.Entities;
 namespace Data
 {
     /// <summary>
-    /// One device in an area. CommandList holds its type's commands, ListComcmd its combined
+    /// One device in an area. CommandList holds its commands, ListComcmd its combined
     /// commands and Video its camera settings; State is the last value the host reported.
     /// </summary>
     public class DeviceEntity : INotifyPropertyChanged

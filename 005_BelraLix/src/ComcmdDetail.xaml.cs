@@ -72,9 +72,9 @@ namespace BelraLix
 
         private void LoadBaseData()
         {
-            // Only commands for this device's type are offered. Their ID is the combo's
-            // SelectedValue because of SelectedValuePath="ID".
-            var commandlist = DataManager.GetCommandEntityList(" And DeviceTypeID=" + _device.DeviceTypeID, string.Empty);
+            // Only commands for this device's type are offered, the type's own and the device's.
+            // Their ID is the combo's SelectedValue because of SelectedValuePath="ID".
+            var commandlist = DataManager.GetCommandEntityList(" And DeviceTypeID=" + _device.DeviceTypeID + " And DeviceID in (0," + _device.ID + ")", string.Empty);
 
             cbbCommandCfg.ItemsSource = commandlist;
 

@@ -45,6 +45,8 @@ namespace BelraLix
         {
             try
             {
+                // Every area at the first level of the tree, each with its devices below it.
+                this.tvDevice.ItemsSource = new ObservableCollection<AreaEntity>(DataManager.GetAreaAndDeviceList(string.Empty, string.Empty));
             }
             catch(Exception ex)
             {
@@ -238,6 +240,8 @@ namespace BelraLix
                                 DataManager.InsertVedioEntity(deviceEntity.ID, deviceEntity.Video);
                             }
                             DataManager.DeleteCommandEntityList(deviceEntity.ID);
+                            DataManager.SaveDeviceCommands(deviceEntity);
+                            LoadData();
                         }
                         break;
                     //增加一条命令
@@ -260,8 +264,10 @@ namespace BelraLix
                             var windowComman = new CommandDetail(command);
                             if (windowComman.ShowDialog().GetValueOrDefault())
                             {
-                                // The command is only added to the device's in-memory list here.
+                                // The command is stored as one of the device's own.
                                 device.CommandList.Add(command);
+                                command.DeviceID = device.ID;
+                                DataManager.InsertCommandEntity(command);
                             }
                         }
                         break;
@@ -293,6 +299,7 @@ namespace BelraLix
                                 // After an edit, the video and command changes use the device's
                                 // existing ID.
                                 DataManager.DeleteCommandEntityList(device.ID);
+                                DataManager.SaveDeviceCommands(device);
 
                                 // Refresh is called after the data store updates.
                                 device.Refresh();
@@ -323,7 +330,7 @@ namespace BelraLix
                                     var areaList = (this.tvDevice.ItemsSource as ObservableCollection<AreaEntity>).Where(f => f.AreaID == device.AreaID);
                                     area = areaList.First();
 
-                                    (this.tvDevice.ItemsSource as ObservableCollection<AreaEntity>).Remove(area);
+                                    area.DeviceList.Remove(device);
                                 }
                             }
                         }

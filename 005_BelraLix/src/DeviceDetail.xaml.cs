@@ -136,18 +136,11 @@ namespace BelraLix
             // DeviceTypeID 0 starts with an empty CommandList and no ListComcmd.
             if (entity.DeviceTypeID > 0)
             {
-                string where = string.Format(" And DeviceTypeID={0} ", entity.DeviceTypeID);
-                List<CommandEntity> ListCMD = DataManager.GetCommandEntityList(where, string.Empty);
-                foreach (var item in ListCMD)
-                {
-                    item.DeviceName = entity.DeviceName;
-                    item.DeviceTypeID = entity.DeviceTypeID;
-                    item.DeviceTypeName = entity.DeviceTypeName;
-                    entity.CommandList.Add(item);
-                }
+                // The device's own commands; a new device (ID 0) starts with its type's.
+                AddCommands(entity, entity.ID);
 
 
-                where = string.Format(" And DevID={0}", entity.ID);
+                string where = string.Format(" And DevID={0}", entity.ID);
                 List<ComcmdEntity> ListComcmd = DataManager.GetComcmdEntityList(where, string.Empty);
                 entity.ListComcmd = ListComcmd;
                 lvComcmd.ItemsSource = entity.ListComcmd;
@@ -299,6 +292,23 @@ namespace BelraLix
             {
                 cbbDeviceType.SelectedValue = _entity.DeviceTypeID;
                 SetBrandsComboItemSource(_entity.DeviceTypeID);
+            }
+        }
+
+        /// <summary>
+        /// Adds the commands of the device's type that deviceID owns (0: the type's own) to its
+        /// CommandList.
+        /// </summary>
+        private static void AddCommands(DeviceEntity entity, int deviceID)
+        {
+            string where = string.Format(" And DeviceTypeID={0} And DeviceID={1} ", entity.DeviceTypeID, deviceID);
+            List<CommandEntity> ListCMD = DataManager.GetCommandEntityList(where, string.Empty);
+            foreach (var item in ListCMD)
+            {
+                item.DeviceName = entity.DeviceName;
+                item.DeviceTypeID = entity.DeviceTypeID;
+                item.DeviceTypeName = entity.DeviceTypeName;
+                entity.CommandList.Add(item);
             }
         }
         #endregion
@@ -628,7 +638,9 @@ namespace BelraLix
                 }
 
                 // Yes clears the current commands. No keeps them. Cancel leaves without change.
-                // Either way the list is then rebound to CommandList.
+                // Either way the type's commands are then added, to be saved as the device's own,
+                // and the list is rebound to CommandList.
+                AddCommands(mod, 0);
                 lvCMD.ItemsSource = mod.CommandList;
             }
             catch (Exception e)
@@ -925,7 +937,7 @@ namespace BelraLix
                         }
                         else
                         {
-                            string s = App.Resource("Message32_DeviceDetail");
+                            string s = App.Resource("Message33_DeviceDetail");
                             MessageBox.Show(s, App.Resource("MessageTilp_Common"));
                         }
                     }

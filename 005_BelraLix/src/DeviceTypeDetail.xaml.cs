@@ -58,9 +58,9 @@ namespace BelraLix
         /// </summary>
         private void LoadCommandData()
         {
-            // Commands are filtered by DeviceTypeID, but the value passed in is the entity's
-            // DeviceGRPID, so the list follows the group id held on the entity.
-            listCommandCfg = DataManager.GetCommandEntityList((string)" And DeviceTypeID=" + this._entity.DeviceGRPID, (string)"");
+            // The type's own commands, the ones NewCommand_Click inserts under its ID; commands that
+            // devices own are edited in DeviceDetail.
+            listCommandCfg = DataManager.GetCommandEntityList((string)" And DeviceID=0 And DeviceTypeID=" + this._entity.ID, (string)"");
             lvCMD.ItemsSource = listCommandCfg;
         }
 
@@ -81,9 +81,8 @@ namespace BelraLix
             // is picked as a default.
             if (_entity.DeviceGRPID > 0)
             {
-                // The lookup matches on GrpID, while SelectedValuePath and the selection handler
-                // use ID, so the two must agree for the stored group to be preselected.
-                DeviceTypeGrpEntity de = _ListDeviceTypeGrp.Where(ss => ss.GrpID == _entity.DeviceGRPID).FirstOrDefault();
+                // DeviceGRPID holds the group's ID, as SelectedValuePath and the selection handler do.
+                DeviceTypeGrpEntity de = _ListDeviceTypeGrp.Where(ss => ss.ID == _entity.DeviceGRPID).FirstOrDefault();
                 if (de != null)
                 {
                     // Setting SelectedValue raises cbbDeviceTypeParent_SelectionChanged, which
