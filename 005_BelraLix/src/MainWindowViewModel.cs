@@ -82,7 +82,7 @@ namespace BelraLix
                 case "Type":
                     foreach (DeviceTypeGrpEntity grp in DataManager.GetDeviceTypeGrpEntityList(string.Empty, string.Empty))
                     {
-                        int grpId = grp.GrpID;
+                        int grpId = grp.ID;
                         AddLeftMenu(grp.GRPName, _window.deviceTypeControl, () => _window.deviceTypeControl.LoadData(grpId));
                     }
                     break;
