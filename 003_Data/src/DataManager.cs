@@ -179,11 +179,14 @@ namespace Data
         }
 
         /// <summary>
-        /// Deletes the device with its scene commands and task conditions, as the device list does.
+        /// Deletes the device with its scene commands and task conditions, as the device list does,
+        /// and with its own commands, combined commands, camera settings and lock users.
         /// </summary>
         public static int DeleteDeviceEntity(int id)
         {
-            return Execute(id, "delete from Devices where ID=@id", "delete from SceneCommands where DeviceID=@id", "delete from TaskCondition where DevID=@id");
+            return Execute(id, "delete from Devices where ID=@id", "delete from SceneCommands where DeviceID=@id", "delete from TaskCondition where DevID=@id",
+                "delete from Command where DeviceID=@id", "delete from ComcmdDetail where ComCmdID in (select ID from Comcmd where DevID=@id)",
+                "delete from Comcmd where DevID=@id", "delete from IPVideoMonitor where DeviceID=@id", "delete from LockUser where LockDevID=@id");
         }
 
         /// <summary>
@@ -208,7 +211,7 @@ namespace Data
 
         #region 命令
 
-        private static readonly string[] CommandColumns = { "DeviceTypeID", "CommandName", "CommandDisplayName", "CommandTypeValue", "Index", "Enabled", "ImgIco" };
+        private static readonly string[] CommandColumns = { "DeviceTypeID", "DeviceID", "CommandName", "CommandDisplayName", "CommandTypeValue", "Index", "Enabled", "ImgIco" };
 
         private const string CommandFrom = "Command.*, (select DeviceTypeName from DeviceType where DeviceType.ID=Command.DeviceTypeID) as DeviceTypeName from Command";
 
@@ -241,6 +244,32 @@ namespace Data
         public static int DeleteCommandEntityList(int deviceID)
         {
             return Delete("Command", "DeviceID", deviceID);
+        }
+
+        /// <summary>
+        /// Stores the device's CommandList as its own commands once DeleteCommandEntityList has
+        /// removed the old rows (a row it owned comes back under its ID, which combined commands
+        /// and scenes name), then its combined commands with their steps.
+        /// </summary>
+        public static void SaveDeviceCommands(DeviceEntity device)
+        {
+            foreach (CommandEntity command in device.CommandList)
+            {
+                bool owned = command.ID > 0 && command.DeviceID == device.ID;
+                command.DeviceID = device.ID;
+                Insert("Command", "ID", command, owned ? CommandColumns.Concat(new[] { "ID" }).ToArray() : CommandColumns);
+            }
+            foreach (ComcmdEntity comcmd in device.ListComcmd)
+            {
+                comcmd.DevID = device.ID;
+                InsertOrUpdateComcmdEntity(comcmd);
+                foreach (ComcmdDetailEntity step in comcmd.ListComcmdDetail)
+                {
+                    step.ComCmdID = comcmd.ID;
+                    step.DevID = device.ID;
+                    InsertOrUpdateComcmdDetailEntity(step);
+                }
+            }
         }
 
         /// <summary>
@@ -435,6 +464,16 @@ namespace Data
             return Save("TaskTime", "ID", entity, "TaskID", "compareMode", "Date", "Hour", "Min", "index", "Priority");
         }
 
+        public static int DeleteTaskConditionEntity(int id)
+        {
+            return Delete("TaskCondition", "ID", id);
+        }
+
+        public static int DeleteTaskTimeEntity(int id)
+        {
+            return Delete("TaskTime", "ID", id);
+        }
+
         #endregion
 
         #region 用户和用户组
@@ -550,6 +589,11 @@ namespace Data
         }
 
         private static readonly string[] DetectorColumns = { "Name", "Index", "Enabled", "ImgIco" };
+
+        public static List<DetectorEntity> GetDetectorList(string wherestr, string sortstr)
+        {
+            return Select<DetectorEntity>("* from Detector", wherestr, sortstr, "[Index]");
+        }
 
         public static int InsertDetectorEntity(DetectorEntity entity)
         {

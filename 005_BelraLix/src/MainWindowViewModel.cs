@@ -82,13 +82,13 @@ namespace BelraLix
                 case "Type":
                     foreach (DeviceTypeGrpEntity grp in DataManager.GetDeviceTypeGrpEntityList(string.Empty, string.Empty))
                     {
-                        int grpId = grp.GrpID;
+                        int grpId = grp.ID;
                         AddLeftMenu(grp.GRPName, _window.deviceTypeControl, () => _window.deviceTypeControl.LoadData(grpId));
                     }
                     break;
                 case "Funtion":
                     AddLeftMenu(App.Resource("Scene"), _window.sceneControl, null);
-                    AddLeftMenu(App.Resource("Menu_Task_MainWindow"), _window.taskControl, null);
+                    AddLeftMenu(App.Resource("Menu_Task_MainWindow"), _window.taskControl, () => _window.taskControl.RefreshStatus());
                     AddLeftMenu(App.Resource("Menu_Timer_MainWindow"), _window.timerControl, null);
                     break;
                 case "SystemParameter":
@@ -98,7 +98,7 @@ namespace BelraLix
                     AddLeftMenu(App.Resource("Menu_Host_MainWindow"), _window.hostControl, null);
                     break;
                 case "UserCenter":
-                    AddLeftMenu(App.Resource("Menu_User_MainWindow"), _window.userListControl, () => _window.userListControl.LoadData());
+                    AddLeftMenu(App.Resource("Menu_User_MainWindow"), _window.userListControl, () => { _window.userListControl.LoadData(); _window.userListControl.loadUserList(); });
                     AddLeftMenu(App.Resource("Menu_UserGRP_MainWindow"), _window.usergrpListControl, () => _window.usergrpListControl.LoadData());
                     break;
             }
