@@ -29,9 +29,15 @@ namespace BelraLix.Tests
             public Setup()
             {
                 DataHelper.DatabaseInitialize(AppDomain.CurrentDomain.BaseDirectory);
-                foreach (int type in new[] { 11, 13, 15, 31, 41, 63 })
-                    DataManager.InsertDeviceEntity(new DeviceEntity { DeviceName = "d" + type, AreaID = 1, DeviceTypeID = type, Enabled = true });
                 DataManager.InsertCommandEntity(new CommandEntity { DeviceTypeID = 41, CommandName = "MUTE", CommandDisplayName = "静音", CommandTypeValue = "3", Enabled = true });
+                foreach (int type in new[] { 11, 13, 15, 31, 41, 63 })
+                {
+                    // As AreaDeviceList adds a device: the type's commands DeviceDetail gives it become its own.
+                    DeviceEntity device = new DeviceEntity { DeviceName = "d" + type, AreaID = 1, DeviceTypeID = type, Enabled = true };
+                    DataManager.GetCommandEntityList(" And DeviceID=0 And DeviceTypeID=" + type, "").ForEach(device.CommandList.Add);
+                    DataManager.InsertDeviceEntity(device);
+                    DataManager.SaveDeviceCommands(device);
+                }
                 Host = new DeviceHost(new HostOptions
                 {
                     TcpPort = 0, UdpPort = 0, HttpPort = 0, Music = "a.mp3,b.mva,notes.txt",
@@ -117,9 +123,9 @@ namespace BelraLix.Tests
             SendDevice(CommandHelper.deviceCommand(1, paramer.IMEI, light.AreaID, light.DeviceTypeID, light.ID, 0xFF));
             SendDevice(CommandHelper.deviceCommand(1, paramer.IMEI, dimmer.AreaID, dimmer.DeviceTypeID, dimmer.ID, 128));
             SendDevice(CommandHelper.deviceCommand(1, paramer.IMEI, colour.AreaID, colour.DeviceTypeID, colour.ID, 65280));
-            // The infrared windows send a command of the device's CommandList, ControlCurtain its type's OPEN.
+            // The infrared windows send one of the device's commands, ControlCurtain its OPEN.
             SendDevice(CommandHelper.GenerateDeviceCommandString(tv, tv.CommandList.Single(c => c.CommandName == "MUTE")));
-            CommandEntity open = DataManager.GetCommandEntityList(" and DeviceTypeID=" + curtain.DeviceTypeID, "").First(c => c.CommandName == "OPEN");
+            CommandEntity open = DataManager.GetCommandEntityList(" and DeviceTypeID=" + curtain.DeviceTypeID + " and DeviceID=" + curtain.ID, "").Single(c => c.CommandName == "OPEN");
             SendDevice(CommandHelper.GenerateDeviceCommandString(curtain, open));
 
             Dictionary<int, string> state = AreaState();

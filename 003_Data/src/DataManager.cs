@@ -156,15 +156,17 @@ namespace Data
         private static readonly string[] DeviceColumns = { "DeviceName", "AreaID", "DeviceTypeID", "Index", "Enabled", "ImgIco", "Addr", "IrdaID", "IrdaModule" };
 
         /// <summary>
-        /// Devices with their area and type names, each with its type's commands in CommandList;
-        /// wherestr may name Devices' columns bare or as Devices.Column.
+        /// Devices with their area and type names, each with its own commands of its type in
+        /// CommandList (as DeviceDetail lists them); wherestr may name Devices' columns bare or as
+        /// Devices.Column.
         /// </summary>
         public static List<DeviceEntity> GetDeviceEntityList(string wherestr, string sortstr)
         {
             List<DeviceEntity> devices = Select<DeviceEntity>("Devices.*, (select AreaName from Area where Area.AreaID=Devices.AreaID) as AreaName, " +
                 "(select DeviceTypeName from DeviceType where DeviceType.ID=Devices.DeviceTypeID) as DeviceTypeName from Devices", wherestr, sortstr, "[Index]");
             foreach (DeviceEntity device in devices)
-                device.CommandList = new ObservableCollection<CommandEntity>(Query<CommandEntity>("select " + CommandFrom + " where DeviceTypeID=@id order by [Index]", new SQLiteParameter("@id", device.DeviceTypeID)));
+                device.CommandList = new ObservableCollection<CommandEntity>(Query<CommandEntity>("select " + CommandFrom + " where DeviceTypeID=@type and DeviceID=@id order by [Index]",
+                    new SQLiteParameter("@type", device.DeviceTypeID), new SQLiteParameter("@id", device.ID)));
             return devices;
         }
 

@@ -137,7 +137,7 @@ namespace BelraLix
             {
                 if (SelectCurDeviceEntity == null) return;
                 var device = SelectCurDeviceEntity;
-               string  wherestr = string.Format("and DeviceTypeID={0}", device.DeviceTypeID);
+               string  wherestr = string.Format("and DeviceTypeID={0} and DeviceID=0", device.DeviceTypeID);
                 List<CommandEntity> listCommand = DataManager.GetCommandEntityList(wherestr,string.Empty);
                 // A device type with exactly two commands, valued "255" and "0", always gets the
                 // switch dialog, whatever its DeviceTypeID. The type switch below is reached only
@@ -401,6 +401,8 @@ namespace BelraLix
                     // saved command id then becomes the ComCmdID of its details, so the inserts
                     // must run in this order.
                     entity.ID = DataManager.InsertDeviceEntity(entity);
+                    // The commands DeviceDetail gave it (its type's) become the device's own.
+                    DataManager.SaveDeviceCommands(entity);
                     if (entity.Video != null)
                     {
                         entity.Video.NAME = entity.DeviceName;
@@ -439,6 +441,8 @@ namespace BelraLix
                 if (deviceWin.ShowDialog().Value)
                 {
                     DataManager.UpdateDeviceEntity(entity);
+                    DataManager.DeleteCommandEntityList(entity.ID);
+                    DataManager.SaveDeviceCommands(entity);
                     if (entity.Video != null)
                     {
                         entity.Video.NAME = entity.DeviceName;

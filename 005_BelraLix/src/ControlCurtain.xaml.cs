@@ -18,7 +18,7 @@ namespace BelraLix
         private DeviceEntity _deviceEntity;
 
         /// <summary>
-        /// The curtain type's commands; each button sends the one named by its Tag.
+        /// The curtain's own commands; each button sends the one named by its Tag.
         /// </summary>
         private List<CommandEntity> _commandList;
 
@@ -32,7 +32,7 @@ namespace BelraLix
         {
             _deviceEntity = deviceEntity;
             tbTitle.Content = _deviceEntity.DeviceName;
-            _commandList = DataManager.GetCommandEntityList(" and DeviceTypeID=" + _deviceEntity.DeviceTypeID, "");
+            _commandList = DataManager.GetCommandEntityList(" and DeviceTypeID=" + _deviceEntity.DeviceTypeID + " and DeviceID=" + _deviceEntity.ID, "");
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -27,7 +27,7 @@ namespace BelraLix
         {
             _deviceEntity = deviceEntity;
             this.tbTitle.Content = _deviceEntity.DeviceName;
-            List<CommandEntity> allData = DataManager.GetCommandEntityList(" and DeviceTypeID=" + _deviceEntity.DeviceTypeID, "");
+            List<CommandEntity> allData = DataManager.GetCommandEntityList(" and DeviceTypeID=" + _deviceEntity.DeviceTypeID + " and DeviceID=" + _deviceEntity.ID, "");
             this.dgCommand.ItemsSource = allData;
         }
 

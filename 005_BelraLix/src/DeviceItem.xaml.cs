@@ -364,7 +364,7 @@ namespace BelraLix
             if (d != null)
             {
                 int typeid = d.DeviceTypeID;
-                var list = DataManager.GetCommandEntityList(" and DeviceTypeID="+typeid,"");
+                var list = DataManager.GetCommandEntityList(" and DeviceTypeID="+typeid+" and DeviceID=0","");
                 // A device type with exactly two commands, one with value "255" and one with value
                 // "0", gets the on/off switch window. This check runs before the type switch
                 // below, so it wins even for types 13, 14, 15, 31, 33 and 63.
