@@ -649,7 +649,7 @@ namespace BelraLix
                         // but it does refill DeviceList from a new query.
                         if ((cbbDevice.SelectedItem as DeviceEntity).CommandList.Count == 0)
                         {
-                            List<CommandEntity> commandList = DataManager.GetCommandEntityList(" And DeviceTypeID=" + _DeviceTypeID, "");
+                            List<CommandEntity> commandList = DataManager.GetCommandEntityList(" And DeviceTypeID=" + _DeviceTypeID + " And DeviceID=0", "");
                             if (commandList != null)
                             {
                                 for (int i = 0; i < commandList.Count; i++)

@@ -89,13 +89,13 @@ namespace BelraLix
         }
 
         /// <summary>
-        /// The chosen device's type commands fill its CommandList once, for cbbCommand to list.
+        /// A device without commands of its own gets its type's, once, for cbbCommand to list.
         /// </summary>
         private void cbbDevice_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             DeviceEntity device = cbbDevice.SelectedItem as DeviceEntity;
             if (device == null || device.CommandList.Count > 0) return;
-            DataManager.GetCommandEntityList(" And DeviceTypeID=" + device.DeviceTypeID, "").ForEach(device.CommandList.Add);
+            DataManager.GetCommandEntityList(" And DeviceTypeID=" + device.DeviceTypeID + " And DeviceID=0", "").ForEach(device.CommandList.Add);
         }
 
         private void cbbType_SelectionChanged(object sender, SelectionChangedEventArgs e)
