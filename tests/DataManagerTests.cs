@@ -237,7 +237,7 @@ namespace BelraLix.Tests
             DataManager.InsertHostEntity(slave);
             Assert.Equal(new[] { "0", "12" }, DataManager.GetHostList(string.Empty, string.Empty).Select(h => h.devID));
             Assert.Equal("V2", DataManager.GetHostList(" and devID='12'", "").Single().ProVersion);
-            Assert.Equal(1, DataManager.DeleteHostEntity(slave.ID));
+            Assert.Equal(1, DataManager.DeleteHostEntity(slave.devID));
 
             GsmSceneEntity gsm = new GsmSceneEntity { Name = "call 1", SceneName = "Scene1", Index = 1, Enabled = true };
             DataManager.InsertGsmSceneEntity(gsm);

@@ -563,9 +563,12 @@ namespace Data
             return Insert("Host", "ID", entity, "devID", "Name", "ProVersion", "IP", "communicateType");
         }
 
-        public static int DeleteHostEntity(int id)
+        /// <summary>
+        /// Deletes a host by its devID, the key HostControl's rows are written and found by.
+        /// </summary>
+        public static int DeleteHostEntity(string devID)
         {
-            return Delete("Host", "ID", id);
+            return Helper.ExecuteCommand("delete from [Host] where [devID]=@devID", new SQLiteParameter("@devID", devID));
         }
 
         private static readonly string[] GsmSceneColumns = { "Name", "SceneName", "Index", "Enabled" };

@@ -335,9 +335,6 @@ namespace BelraLix
                 var sqliteHelper = Data.DataHelper.GetDataHelper() as Data.SqliteHelper;
                 if (sqliteHelper != null)
                     sqliteHelper.CloseConnection();
-                // FileMode.Create empties the local database file before the server is contacted.
-                // From here on the old local content is gone, even if the FTP request fails.
-                FileStream fileStream = new FileStream(this._dataFilePath, FileMode.Create);
                 #region
                 string serviceFileName = string.Format("ftp://{0}/{1}", paramerterHelper.IntranetIP, this._dataFileName);
                 FtpWebRequest ftpWebRequest = (FtpWebRequest)FtpWebRequest.Create(new Uri(serviceFileName));
@@ -345,6 +342,8 @@ namespace BelraLix
                 ftpWebRequest.Method = "RETR";
                 ftpWebRequest.Timeout = 5000;
                 FtpWebResponse ftpWebResponse = (FtpWebResponse)ftpWebRequest.GetResponse();
+                // The local database file is emptied only once the server has answered.
+                FileStream fileStream = new FileStream(this._dataFilePath, FileMode.Create);
                 SetFileSizeMb(ftpWebResponse.ContentLength);
                 int bufferSize = 512;
                 Byte[] buffer = new Byte[bufferSize];

@@ -205,7 +205,7 @@ namespace BelraLix
                                     }
                                     // The database delete runs before the list update, and the
                                     // data version is bumped so other views reload.
-                                    DataManager.DeleteHostEntity(entity.ID);
+                                    DataManager.DeleteHostEntity(entity.devID);
                                     paramerterHelper.ChangeDataVersion();
                                     _hostEntityList.Remove(entity);
                                 }

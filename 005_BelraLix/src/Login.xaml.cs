@@ -366,6 +366,7 @@ namespace BelraLix
                     if (!ArrDevice.ContainsValue(IMEI))
                     {
                         ArrDevice.Add(ArrDevice.Count, IMEI);
+                        cbDeviceID.ItemsSource = null;
                         cbDeviceID.ItemsSource = ArrDevice;
                         cbDeviceID.SelectedIndex = ArrDevice.Count - 1;
                     }

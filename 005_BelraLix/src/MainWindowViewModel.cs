@@ -38,6 +38,8 @@ namespace BelraLix
             Model.MyScreenAdapter = new ScreenAdapter(_window);
             Model.listMenuButton = new List<Button>();
             App.CurrentMainWindow = _window;
+            // One receive loop reads the host's replies and state pushes for every screen's SendAsync.
+            CommonHelper.Create().StartRevice();
 
             _window.topMenuListBox.DisplayMemberPath = "ShowTitle";
             _window.topMenuListBox.ItemsSource = new List<TopMenuModel>

@@ -657,7 +657,7 @@ namespace BelraLix
         {
             if (currentUserEntity != null)
             {
-                if (currentUserEntity.UserName.Equals("", StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(currentUserEntity.UserName))
                 {
                     MessageBox.Show(App.Resource("Setting_Delete3"));
                 }

@@ -103,9 +103,9 @@ namespace BelraLix
         public void loadUserList()
         {
             var paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
-            // The LIST request authenticates with the last login's user name and the MD5 of its
-            // password.
-            string cmd = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "LIST", paramerterHelper.LastUserName, Commons.MD5Encrypt(paramerterHelper.LastPassword));
+            // The LIST request authenticates with the logged-in user's name and the MD5 of the
+            // password typed at login.
+            string cmd = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "LIST", paramerterHelper.CurrentUser.UserName, Commons.MD5Encrypt(paramerterHelper.CurrentUser.Password));
             var _commonHelper = CommonHelper.Create();
 
             SocketAsyncEventArgs args = new SocketAsyncEventArgs();
