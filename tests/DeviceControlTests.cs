@@ -32,9 +32,9 @@ namespace BelraLix.Tests
                 DataManager.InsertCommandEntity(new CommandEntity { DeviceTypeID = 41, CommandName = "MUTE", CommandDisplayName = "静音", CommandTypeValue = "3", Enabled = true });
                 foreach (int type in new[] { 11, 13, 15, 31, 41, 63 })
                 {
-                    // As AreaDeviceList adds a device: the type's commands DeviceDetail gives it become its own.
+                    // As AreaDeviceList adds a device: the type picked in DeviceDetail gives it the type's commands, saved as its own.
                     DeviceEntity device = new DeviceEntity { DeviceName = "d" + type, AreaID = 1, DeviceTypeID = type, Enabled = true };
-                    DataManager.GetCommandEntityList(" And DeviceID=0 And DeviceTypeID=" + type, "").ForEach(device.CommandList.Add);
+                    DataManager.AddDeviceCommands(device, 0);
                     DataManager.InsertDeviceEntity(device);
                     DataManager.SaveDeviceCommands(device);
                 }
@@ -130,6 +130,15 @@ namespace BelraLix.Tests
 
             Dictionary<int, string> state = AreaState();
             Assert.Equal(new[] { "255", "128", "65280", "3", "255" }, new[] { light, dimmer, colour, tv, curtain }.Select(d => state[d.ID]));
+        }
+
+        [Fact]
+        public void AreaStateListsEachDeviceOfTheArea()
+        {
+            // A device no command has set is there too, at 0, so AreaDeviceList gives it its closed icon.
+            Dictionary<int, string> state = AreaState();
+            Assert.Equal(DataManager.GetDeviceEntityList(" And AreaID=1", "").Select(d => d.ID).OrderBy(i => i), state.Keys.OrderBy(i => i));
+            Assert.Equal("0", state[Device(63).ID]);
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace BelraLix.Tests
             // DeviceDetail: a switch whose two commands are imported from its type, and a combined
             // command; DeviceControl's add stores them once the device has its ID.
             DeviceEntity device = new DeviceEntity { DeviceName = "lamp", AreaID = area.AreaID, DeviceTypeID = 11, Enabled = true, Index = 1 };
-            Commands(device, 0).ToList().ForEach(device.CommandList.Add);
+            DataManager.AddDeviceCommands(device, 0);
             ComcmdEntity comcmd = new ComcmdEntity { DispName = "blink" };
             device.ListComcmd.Add(comcmd);
             DataManager.InsertDeviceEntity(device);

@@ -222,6 +222,21 @@ namespace Data
             return Select<CommandEntity>(CommandFrom, wherestr, sortstr, "[Index]");
         }
 
+        /// <summary>
+        /// Adds the commands of the device's type that deviceID owns (0: the type's own) to its
+        /// CommandList.
+        /// </summary>
+        public static void AddDeviceCommands(DeviceEntity device, int deviceID)
+        {
+            foreach (CommandEntity command in Query<CommandEntity>("select " + CommandFrom + " where DeviceTypeID=@type and DeviceID=@device order by [Index]",
+                new SQLiteParameter("@type", device.DeviceTypeID), new SQLiteParameter("@device", deviceID)))
+            {
+                command.DeviceName = device.DeviceName;
+                command.DeviceTypeName = device.DeviceTypeName;
+                device.CommandList.Add(command);
+            }
+        }
+
         public static int InsertCommandEntity(CommandEntity entity)
         {
             return Insert("Command", "ID", entity, CommandColumns);

@@ -137,7 +137,7 @@ namespace BelraLix
             if (entity.DeviceTypeID > 0)
             {
                 // The device's own commands; a new device (ID 0) starts with its type's.
-                AddCommands(entity, entity.ID);
+                DataManager.AddDeviceCommands(entity, entity.ID);
 
 
                 string where = string.Format(" And DevID={0}", entity.ID);
@@ -295,22 +295,6 @@ namespace BelraLix
             }
         }
 
-        /// <summary>
-        /// Adds the commands of the device's type that deviceID owns (0: the type's own) to its
-        /// CommandList.
-        /// </summary>
-        private static void AddCommands(DeviceEntity entity, int deviceID)
-        {
-            string where = string.Format(" And DeviceTypeID={0} And DeviceID={1} ", entity.DeviceTypeID, deviceID);
-            List<CommandEntity> ListCMD = DataManager.GetCommandEntityList(where, string.Empty);
-            foreach (var item in ListCMD)
-            {
-                item.DeviceName = entity.DeviceName;
-                item.DeviceTypeID = entity.DeviceTypeID;
-                item.DeviceTypeName = entity.DeviceTypeName;
-                entity.CommandList.Add(item);
-            }
-        }
         #endregion
         #region 保存和取消保存
         private void SaveButton_Click(object sender, RoutedEventArgs e)
@@ -439,6 +423,13 @@ namespace BelraLix
 
             _entity.DeviceTypeID = (cbbDeviceType.SelectedItem as DeviceTypeEntity).ID;
             _entity.ImgIco = (cbbDeviceType.SelectedItem as DeviceTypeEntity).ImgIco;
+            // A device not yet saved takes the picked type's commands, to be saved as its own.
+            if (_entity.ID == 0)
+            {
+                _entity.CommandList.Clear();
+                DataManager.AddDeviceCommands(_entity, 0);
+                lvCMD.ItemsSource = _entity.CommandList;
+            }
 
             //---------------品牌-------------
             SetBrandsComboItemSource(mod.DeviceTypeID);
@@ -640,7 +631,7 @@ namespace BelraLix
                 // Yes clears the current commands. No keeps them. Cancel leaves without change.
                 // Either way the type's commands are then added, to be saved as the device's own,
                 // and the list is rebound to CommandList.
-                AddCommands(mod, 0);
+                DataManager.AddDeviceCommands(mod, 0);
                 lvCMD.ItemsSource = mod.CommandList;
             }
             catch (Exception e)

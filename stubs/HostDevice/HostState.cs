@@ -156,8 +156,10 @@ namespace HostDevice
                     if (SetDevice(int.Parse(a[0]), id, int.Parse(a[3]).ToString())) push = string.Format("*STATE*{0}:{1}#", id, a[3]);
                     return head + "*" + string.Join("*", a) + "*OK#";
                 case "STATE":
+                    // With a database each of the area's devices, 0 until a command sets it; else those set.
                     int area = int.Parse(a[1]);
-                    return string.Format("{0}*{1}*{2}*{3}#", head, a[0], a[1], string.Concat(devices.Where(d => d.Value.Area == area).Select(d => d.Key + ":" + d.Value.Value + ";")));
+                    IEnumerable<int> ids = string.IsNullOrEmpty(options.Database) ? devices.Where(d => d.Value.Area == area).Select(d => d.Key) : AreaDevices(area);
+                    return string.Format("{0}*{1}*{2}*{3}#", head, a[0], a[1], string.Concat(ids.Select(d => d + ":" + (devices.ContainsKey(d) && devices[d].Area == area ? devices[d].Value : "0") + ";")));
                 case "SCENE":
                     return string.Format("{0}*{1}*{2}*{3}#", head, a[0], a[1], RunScene(int.Parse(a[0]), a[1] == "2", out push));
                 case "RELATE":
@@ -324,20 +326,29 @@ namespace HostDevice
         }
 
         /// <summary>
-        /// Whether the uploaded database holds the device in that area (read at each command, so an
-        /// upload counts at once; a missing file knows none).
+        /// Whether the uploaded database holds the device in that area, or there is no database.
         /// </summary>
         private bool Knows(int area, int id)
         {
-            if (string.IsNullOrEmpty(options.Database)) return true;
+            return string.IsNullOrEmpty(options.Database) || AreaDevices(area).Contains(id);
+        }
+
+        /// <summary>
+        /// The devices the uploaded database holds in that area (read at each request, so an upload
+        /// counts at once; a missing file knows none).
+        /// </summary>
+        private List<int> AreaDevices(int area)
+        {
+            List<int> ids = new List<int>();
             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + options.Database + ";FailIfMissing=True"))
-            using (SQLiteCommand command = new SQLiteCommand("select count(*) from Devices where ID=@id and AreaID=@area", connection))
+            using (SQLiteCommand command = new SQLiteCommand("select ID from Devices where AreaID=@area order by ID", connection))
             {
                 connection.Open();
-                command.Parameters.AddWithValue("@id", id);
                 command.Parameters.AddWithValue("@area", area);
-                return Convert.ToInt64(command.ExecuteScalar()) > 0;
+                using (SQLiteDataReader reader = command.ExecuteReader())
+                    while (reader.Read()) ids.Add(Convert.ToInt32(reader[0]));
             }
+            return ids;
         }
 
         private bool SetDevice(int area, int id, string value)
