@@ -110,6 +110,7 @@ namespace BelraLix
                 {
                     IsAdmin = true,
                     UserName = "admin",
+                    Password = curPassword,
                     UserID = 1,
                     GRPID = 1
                 };
