@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -68,6 +69,11 @@ namespace Commun
         private bool _isRevice = false;
 
         private bool keepalive = false;
+
+        /// <summary>
+        /// 已接收的字节: a reply "*...#" until its closing '#' has come
+        /// </summary>
+        private List<byte> _received = new List<byte>();
 
         /// <summary>
         /// 接收处理事件
@@ -316,15 +322,17 @@ namespace Commun
                         byte[] buffer = new byte[1024];
                         string result = string.Empty;
                         // Blocks until data arrives. Each call reads at most 1024 bytes, so a
-                        // longer reply raises ReceivedEvent once per chunk, and only the first
-                        // chunk completes the pending args.
+                        // reply "*...#" is gathered over the calls and taken whole at its '#'.
                         int resultLen = tcpClient.Client.Receive(buffer);
                         if (resultLen > 0)
                         {
-                            byte[] resultBuffer = new byte[resultLen];
-                            // Copies only the bytes actually read, so a 10-byte reply gives a
-                            // 10-byte array rather than the full 1024-byte buffer.
-                            resultBuffer = buffer.Take(resultLen).ToArray();
+                            _received.AddRange(buffer.Take(resultLen));
+                            if (_received[0] == '*' && _received[_received.Count - 1] != '#')
+                            {
+                                continue;
+                            }
+                            byte[] resultBuffer = _received.ToArray();
+                            _received.Clear();
                             // Replies are decoded as UTF-8, while Send encodes outgoing text with
                             // Encoding.Default, so the two directions can use different code
                             // pages.
@@ -352,7 +360,27 @@ namespace Commun
                                 _isRevice = false;
                             }
                         }
+                        else
+                        {
+                            // The host closed the connection: close it here too, so that the
+                            // next pass connects again, and fail a reply still awaited.
+                            tcpClient.Client.Close();
+                            throw new SocketException((int)SocketError.ConnectionReset);
+                        }
 
+                    }
+                }
+                catch (SocketException ex)
+                {
+                    // The connection failed or closed: a reply still awaited completes the send
+                    // with the error, as a failed send does.
+                    _received.Clear();
+                    SocketAsyncEventArgs args = Interlocked.Exchange(ref _socketAsyncEventArgs, null);
+                    _isRevice = false;
+                    if (args != null)
+                    {
+                        args.Error = ex;
+                        args.SocketCompleted(null);
                     }
                 }
                 catch (Exception)

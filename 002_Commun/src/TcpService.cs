@@ -26,7 +26,7 @@ namespace Commun
                 networkStream.Write(SendMessage, 0, SendMessage.Length);
 
                 byte[] ResultBytes = new byte[1024];
-                int lengh = networkStream.Read(ResultBytes, 0, ResultBytes.Length);
+                int lengh = ReadReply(networkStream, ref ResultBytes);
                 string resultvalue = BytesConvetToString(ResultBytes, lengh);
                 result.StringValue = resultvalue;
 
@@ -52,7 +52,7 @@ namespace Commun
                 networkStream.Write(SendMessage, 0, SendMessage.Length);
 
                 byte[] ResultBytes = new byte[1024];
-                int lengh = networkStream.Read(ResultBytes, 0, ResultBytes.Length);
+                int lengh = ReadReply(networkStream, ref ResultBytes);
                 string resultvalue = BytesConvetToString(ResultBytes, lengh);
                 result.StringValue = resultvalue;
 
@@ -100,6 +100,23 @@ namespace Commun
 
        
 
+
+        /// <summary>
+        /// 读取回复: a reply "*...#" may come in several reads and be longer than the buffer, so it
+        /// is read on to its closing '#' (or the end of the stream).
+        /// </summary>
+        private static int ReadReply(NetworkStream networkStream, ref byte[] ResultBytes)
+        {
+            int lengh = networkStream.Read(ResultBytes, 0, ResultBytes.Length);
+            while (lengh > 0 && ResultBytes[0] == '*' && ResultBytes[lengh - 1] != '#')
+            {
+                if (lengh == ResultBytes.Length) Array.Resize(ref ResultBytes, lengh * 2);
+                int more = networkStream.Read(ResultBytes, lengh, ResultBytes.Length - lengh);
+                if (more == 0) break;
+                lengh += more;
+            }
+            return lengh;
+        }
 
         private static byte[] GetSendData(string message)
         {
