@@ -195,6 +195,9 @@ namespace BelraLix
             // showed before.
             if (this.CurAreaId <= 0)
                 return;
+            // The list is bound anew below, so an earlier selection no longer shows; edit, delete
+            // and the moves act only on a device picked after this.
+            this.CurrentSelectedItem = null;
             //1:绑定设备资源.
             string wherestr = string.Format(" And AreaID={0}", CurAreaId);
             string sortstr = "[Index]";
@@ -1023,7 +1026,9 @@ namespace BelraLix
         private void AddGroup()
         {
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(this.deviceListView.ItemsSource);
-            if (view.CanGroup == true)
+            // An area without devices leaves ItemsSource null, and so no view; LoadData groups the
+            // list once it has devices.
+            if (view != null && view.CanGroup == true)
             {
                 // Items are grouped by DeviceTypeID, the type id rather than the type name.
                 PropertyGroupDescription groupDescription = new PropertyGroupDescription("DeviceTypeID");
@@ -1039,7 +1044,8 @@ namespace BelraLix
         private void DeleteGroup()
         {
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(this.deviceListView.ItemsSource);
-            view.GroupDescriptions.Clear();
+            if (view != null)
+                view.GroupDescriptions.Clear();
         }
         #endregion
     }
