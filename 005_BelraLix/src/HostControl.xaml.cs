@@ -35,7 +35,7 @@ namespace BelraLix
             commonHelper = CommonHelper.Create();
             paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
             // Listens for logins after load so that an admin gets the context menu without
-            // reloading the control.
+            // reloading the control, and a non-admin loses it.
             paramerterHelper.PropertyChanged += delegate(object o, PropertyChangedEventArgs propery)
             {
                 if (propery.PropertyName == ParameterHelper.Parameters.CurrentUser.ToString())
@@ -47,6 +47,10 @@ namespace BelraLix
                         {
                             lbTask.ContextMenu = contextMenu;
                         }
+                    }
+                    else
+                    {
+                        lbTask.ContextMenu = null;
                     }
                 }
             };
@@ -94,8 +98,8 @@ namespace BelraLix
             lbTask.ItemsSource = _hostEntityList;
 
             // The edit and delete menu is attached only for administrators. The PropertyChanged
-            // handler in the constructor attaches it when an admin logs in later. It is never
-            // removed.
+            // handler in the constructor attaches it when an admin logs in later, and removes it
+            // when a non-admin logs in.
             if (paramerterHelper.CurrentUser != null && paramerterHelper.CurrentUser.IsAdmin)
             {
                 ContextMenu contextMenu = this.Resources["contextMenu"] as ContextMenu;
@@ -131,7 +135,7 @@ namespace BelraLix
         private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // A cleared selection keeps the previous entity, so the menu can still act on a host
-            // that is no longer selected.
+            // that is no longer selected, until that host is deleted.
             if (lbTask.SelectedItem != null)
             {  
                 _selectedEntity = lbTask.SelectedItem;
@@ -208,6 +212,7 @@ namespace BelraLix
                                     DataManager.DeleteHostEntity(entity.devID);
                                     paramerterHelper.ChangeDataVersion();
                                     _hostEntityList.Remove(entity);
+                                    _selectedEntity = null;
                                 }
                             }
                         }
@@ -239,8 +244,10 @@ namespace BelraLix
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
              // Aimed by the HostIP/HostSubnetMask parameters (127.0.0.1 here), like Login's search.
-             // GetBroadcastIp gives null when they do not parse; this handler has no catch around it.
-             string ip = App.GetBroadcastIp(8000).Address.ToString();
+             // GetBroadcastIp gives null when they do not parse, and then nothing is searched.
+             IPEndPoint host = App.GetBroadcastIp(8000);
+             if (host == null) return;
+             string ip = host.Address.ToString();
 
              // The empty datagram gives the socket a local binding before Receive runs on the pool
              // thread. Receive on an unbound UdpClient would fail.
@@ -336,10 +343,10 @@ namespace BelraLix
                             HostEntity curHostEntity = list.FirstOrDefault();
                             List<string> lstSql = new List<string>();
                             // A device id already listed is updated in place, so a repeated reply
-                            // does not add a second row. The stored name is reset to empty each
-                            // time.
+                            // does not add a second row. It keeps the name it already has.
                             if (curHostEntity != null)
                             {
+                                entity.Name = curHostEntity.Name;
                                 string strSql = " Update Host Set Name='{0}',[communicateType]='{1}',[proVersion]='{2}',[IP]='{3}' where [devID]='{4}' ";
                                 strSql = string.Format(strSql, SqlText(entity.Name), entity.communicateType, SqlText(entity.ProVersion), SqlText(entity.IP), SqlText(entity.devID));
                                 lstSql.Add(strSql);

@@ -29,8 +29,8 @@ namespace BelraLix
             this.RenderTransform = CurRt;
 
             paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
-            // The context menu is attached when an administrator logs in after the control is
-            // created; nothing here detaches it for a later non-admin user.
+            // The context menu follows the current user: attached when an administrator logs in
+            // after the control is created, removed when a non-admin user logs in.
             paramerterHelper.PropertyChanged += (o, propery) =>
                                          {
                                              if (propery.PropertyName == ParameterHelper.Parameters.CurrentUser.ToString())
@@ -43,6 +43,10 @@ namespace BelraLix
                                                      {
                                                          lbScene.ContextMenu = con;
                                                      }
+                                                 }
+                                                 else
+                                                 {
+                                                     lbScene.ContextMenu = null;
                                                  }
                                              }
                                          };
@@ -117,8 +121,8 @@ namespace BelraLix
 
         private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // A null selection (for example after the selected scene is removed) is ignored, so
-            // the last selected scene stays remembered and Edit or Delete can still target it.
+            // A null selection is ignored, so the last selected scene stays remembered and Edit or
+            // Delete can still target it; deleting that scene forgets it.
             if (lbScene.SelectedItem!=null)
             {
                 _selectedSceneEntity = lbScene.SelectedItem;
@@ -245,6 +249,8 @@ namespace BelraLix
                                 if (br.Result)
                                 {
                                     _sceneEntityList.Remove(delSceneEntity);
+                                    _selectedSceneEntity = null;
+                                    paramerterHelper.ChangeDataVersion();
                                 }
                                 else
                                 {
@@ -304,6 +310,7 @@ namespace BelraLix
                 // The reply is only written to the console; the user gets no feedback from it.
                 args.Completed += e1 =>
                 {
+                    if (args.Data == null) return;
                     String reMsg = args.Data.ToString();
                     Console.WriteLine("reMessage:" + reMsg);
                 };
@@ -330,6 +337,7 @@ namespace BelraLix
                 SocketAsyncEventArgs args = new SocketAsyncEventArgs();
                 args.Completed += e1 =>
                 {
+                    if (args.Data == null) return;
                     String reMsg = args.Data.ToString();
                     Console.WriteLine("reMessage:" + reMsg);
                 };

@@ -33,8 +33,8 @@ namespace BelraLix
            
             ListTaskEntity = new ObservableCollection<TaskEntity>();
             paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
-            // The context menu is attached when an administrator logs in; nothing here removes it
-            // when the user changes to a non-administrator.
+            // The context menu is attached when an administrator logs in and removed when the user
+            // changes to a non-administrator.
             paramerterHelper.PropertyChanged += (o, propery) =>
                 {
                     //判断是否需要重新加载
@@ -49,6 +49,10 @@ namespace BelraLix
                             {
                                 lbTask.ContextMenu = contextMenu;
                             }
+                        }
+                        else
+                        {
+                            lbTask.ContextMenu = null;
                         }
                     }
                 }; 
@@ -119,7 +123,7 @@ namespace BelraLix
         private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // A cleared selection keeps the previously selected task, so Edit and Delete still act
-            // on the last task the user chose.
+            // on the last task the user chose, until that task is deleted.
             if (lbTask.SelectedItem != null)
             {
                 this._selectedEntity = lbTask.SelectedItem;
@@ -215,6 +219,8 @@ namespace BelraLix
                                 if (boolResult.Result)
                                 {
                                     ListTaskEntity.Remove(taskEntity3);
+                                    this._selectedEntity = null;
+                                    paramerterHelper.ChangeDataVersion();
                                 }
                                 else
                                 {
@@ -327,6 +333,7 @@ namespace BelraLix
                     // The local State column is written only after the device answers with a
                     // message containing "OK", so the database follows what the device accepted
                     // rather than the click itself.
+                    if (args.Data == null) return;
                     string result = args.Data.ToString();
                     if (result.Contains("OK"))
                     {
@@ -357,6 +364,7 @@ namespace BelraLix
             var args = new SocketAsyncEventArgs();
             args.Completed += (e1) =>
             {
+                if (args.Data == null) return;
                 string result = args.Data.ToString();
                 System.Console.WriteLine("reMessage:" + result);
                 if (result.Contains("OK"))

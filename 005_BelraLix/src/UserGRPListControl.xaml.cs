@@ -41,8 +41,8 @@ namespace BelraLix
         {
             InitializeComponent();
             paramerterHelper = App.Current.Resources["paramerterHelper"] as ParameterHelper;
-            // The context menu is attached once an admin user with a name signs in; it is never
-            // removed again when the user changes to a non-admin.
+            // The context menu is attached once an admin user with a name signs in, and removed
+            // again when the user changes to a non-admin.
             paramerterHelper.PropertyChanged += (object o, PropertyChangedEventArgs propery) =>
                 {
                     if (propery.PropertyName == ParameterHelper.Parameters.CurrentUser.ToString())
@@ -54,6 +54,10 @@ namespace BelraLix
                             {
                                 lbUserGRP.ContextMenu = menu;
                             }
+                        }
+                        else
+                        {
+                            lbUserGRP.ContextMenu = null;
                         }
                     }
                 };
@@ -149,13 +153,13 @@ namespace BelraLix
             if (lbUserGRP.SelectedItem != null)
             {
                 // The last selected row is kept even after the selection is cleared, so edit and
-                // delete still act on it.
+                // delete still act on it until it is deleted.
                 this._selectedEntity = this.lbUserGRP.SelectedItem;
             }
         }
 
         /// <summary>
-        /// 添加/修改/删除用户
+        /// 添加/修改/删除用户组
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -168,41 +172,41 @@ namespace BelraLix
                 switch (mi.Name)
                 {
                     case "menuAdd":
-                        UserEntity userEntity = new UserEntity();
-                        userEntity.UserName = string.Empty;
-                        UserDetail addWindow = new UserDetail(userEntity);
+                        UserGRPEntity userGRPEntity = new UserGRPEntity();
+                        userGRPEntity.Name = string.Empty;
+                        UserGRPDetail addWindow = new UserGRPDetail(userGRPEntity);
                         if (addWindow.ShowDialog()==true)
                         {
-                            // The user is inserted only after the dialog returns true, and the id
-                            // the store returns is written back to the entity.
-                            userEntity.ID = DataManager.InsertUserEntity(userEntity);
-                            // The data version is bumped after each change so that views watching
+                            // The dialog has already inserted the group when it returns true. The
+                            // data version is bumped after each change so that views watching
                             // ParameterHelper can reload.
                             this.paramerterHelper.ChangeDataVersion();
+                            _userGRPEntityList.Add(userGRPEntity);
                         }
                         break;
                     case "menuEdit":
-                        if (_selectedEntity is UserEntity)
+                        if (_selectedEntity is UserGRPEntity)
                         {
-                            userEntity = this._selectedEntity as UserEntity;
-                            addWindow = new UserDetail(userEntity);
+                            userGRPEntity = this._selectedEntity as UserGRPEntity;
+                            addWindow = new UserGRPDetail(userGRPEntity);
                             if (addWindow.ShowDialog() == true)
                             {
-                                DataManager.UpdateUserEntity(userEntity);
+                                DataManager.UpdateUserGRPEntity(userGRPEntity);
                                 this.paramerterHelper.ChangeDataVersion();
                             }
                         }
                         break;
                     case "menuDel":
-                        if (_selectedEntity is UserEntity)
+                        if (_selectedEntity is UserGRPEntity)
                         {
                             MessageBoxResult result = MessageBox.Show(App.Resource("DeleteMessage_Common"), App.Resource("MessageTilp_Common"), MessageBoxButton.YesNo);
                             if (result == MessageBoxResult.Yes)
                             {
                                 UserGRPEntity entity = _selectedEntity as UserGRPEntity;
-                                DataManager.DeleteUserEntity(entity.ID);
+                                DataManager.DeleteUserGRPEntity(entity.ID);
                                 this.paramerterHelper.ChangeDataVersion();
                                 _userGRPEntityList.Remove(entity);
+                                _selectedEntity = null;
                             }
                         }
                         break;

@@ -34,8 +34,8 @@ namespace BelraLix
 
             paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
 
-            // The admin context menu is attached only when CurrentUser changes to an admin. A
-            // later change to a non-admin does not remove it.
+            // The admin context menu is attached when CurrentUser changes to an admin, and removed
+            // when it changes to a non-admin.
             paramerterHelper.PropertyChanged += (o, propery) =>
             {
                 if (propery.PropertyName == ParameterHelper.Parameters.CurrentUser.ToString()) //授权发生变化
@@ -48,6 +48,10 @@ namespace BelraLix
                         {
                             lbTask.ContextMenu = item as ContextMenu;
                         }
+                    }
+                    else
+                    {
+                        lbTask.ContextMenu = null;
                     }
                 }
             };
@@ -203,7 +207,7 @@ namespace BelraLix
         object _selectedEntity = null;
         /// <summary>
         /// Keeps the last non-null selection. Clearing the selection does not reset
-        /// _selectedEntity.
+        /// _selectedEntity; deleting it from the menu does.
         /// </summary>
         private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -261,6 +265,7 @@ namespace BelraLix
                                     DataManager.DeleteUserEntity(entity.ID);
                                     paramerterHelper.ChangeDataVersion();
                                     _userEntityList.Remove(entity);
+                                    _selectedEntity = null;
                                 }
                             }
                         }
@@ -351,6 +356,7 @@ namespace BelraLix
                             SocketAsyncEventArgs args = new SocketAsyncEventArgs();
                             args.Completed += new SocketAsyncEventArgs.CompletedHander(delegate(SocketAsyncEventArgs e1)
                             {
+                                if (args.Data == null) return;
                                 string reMessage = args.Data.ToString();
                                 System.Console.WriteLine("reMessage:" + reMessage);
                             });
@@ -371,9 +377,10 @@ namespace BelraLix
 
                     if (result == MessageBoxResult.Yes)
                     {
-                        // In this branch only the data version is bumped. The local row is not
-                        // deleted. The item is removed from the list when the DELETE is sent,
-                        // without waiting for the reply.
+                        // The local row is deleted by the user's name, since a row the host
+                        // listed carries no local ID. The item is removed from the list when the
+                        // DELETE is sent, without waiting for the reply.
+                        DataManager.GetUserList(string.Empty, string.Empty).Where(a => a.UserName == entity.UserName).ToList().ForEach(a => DataManager.DeleteUserEntity(a.ID));
                         paramerterHelper.ChangeDataVersion();
                         //在更新服务器端。
                         var currentHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
@@ -385,6 +392,7 @@ namespace BelraLix
                             SocketAsyncEventArgs args = new SocketAsyncEventArgs();
                             args.Completed += new SocketAsyncEventArgs.CompletedHander(delegate(SocketAsyncEventArgs e1)
                             {
+                                if (args.Data == null) return;
                                 string reMessage = args.Data.ToString();
                                 System.Console.WriteLine("reMessage:" + reMessage);
                             });
@@ -485,6 +493,7 @@ namespace BelraLix
             SocketAsyncEventArgs args = new SocketAsyncEventArgs();
             args.Completed += new SocketAsyncEventArgs.CompletedHander(delegate(SocketAsyncEventArgs e1)
             {
+                if (args.Data == null) return;
                 string reMessage = args.Data.ToString();
                 System.Console.WriteLine("reMessage:" + reMessage);
             });
