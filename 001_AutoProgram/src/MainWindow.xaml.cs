@@ -165,6 +165,10 @@ namespace AutoProgram
                         Logs.LogWrite(ex);
                         MessageBox.Show(ex.Message);
                     }
+                    finally
+                    {
+                        fileStream.Close();
+                    }
                 }
             })
             { IsBackground = true }.Start();

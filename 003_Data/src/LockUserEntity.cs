@@ -34,7 +34,7 @@ namespace Data
         /// 指纹值 dependency属性
         /// </summary>
         public static readonly DependencyProperty FingerValuEProperty =
-            DependencyProperty.Register("LockUserId", typeof(string), typeof(LockUserEntity));
+            DependencyProperty.Register("FingerValuE", typeof(string), typeof(LockUserEntity));
 
         /// <summary>
         /// 适配情景 s dependency属性

@@ -84,6 +84,7 @@ namespace Data
             {
                 this._SecurityCMD = value;
                 this.OnPropertyChanged("SecurityCMD");
+                this.OnPropertyChanged("CMDName");
             }
             get { return this._SecurityCMD; }
         }

@@ -251,7 +251,7 @@ namespace BelraLix
                         }
 
                         // The list is handed to the UI thread. The file save below runs on the
-                        // callback's thread at the same time.
+                        // callback's thread at the same time; a failed write is shown.
                         this.Dispatcher.BeginInvoke(new ThreadStart(() =>
                         {
                             this.gridLoading.Visibility = Visibility.Collapsed;
@@ -262,7 +262,17 @@ namespace BelraLix
                                 this.lvMusic.SelectedIndex = 0;
 
                         }));
-                        SaveMusicNameToFile(list);
+                        try
+                        {
+                            SaveMusicNameToFile(list);
+                        }
+                        catch (Exception ex)
+                        {
+                            this.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                            {
+                                MessageBox.Show(ex.Message);
+                            }));
+                        }
                     }
                     else
                     {

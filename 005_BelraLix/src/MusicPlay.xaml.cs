@@ -211,8 +211,8 @@ namespace BelraLix
         /// </summary>
         private void GetMusicFileFromWebCGI()
         {
-            // The loading overlay stays visible until wc_OpenReadCompleted succeeds or the catch
-            // below runs. A failed or cancelled download never hides it.
+            // The loading overlay stays visible until wc_OpenReadCompleted or the catch below hides
+            // it.
             gridLoading.Visibility = Visibility.Visible;
             Thread thread = new Thread(new ThreadStart(ComputeTaxThread))
             {
@@ -262,8 +262,8 @@ namespace BelraLix
 
         void wc_OpenReadCompleted(object sender, System.Net.OpenReadCompletedEventArgs e)
         {
-            // On error or cancellation nothing is shown and the list and file are left as they
-            // were.
+            // On error or cancellation the overlay is hidden, the error is shown and the list and
+            // file are left as they were.
             if (!e.Cancelled && e.Error == null)
             {
                 var stream = new StreamReader(e.Result);
@@ -271,11 +271,19 @@ namespace BelraLix
                 string receive = "";
                 receive = stream.ReadToEnd();
                 // If "[" is missing, IndexOf returns -1 and start becomes 0; if "]" is missing or
-                // comes before start, length is negative and Substring throws on this callback
-                // thread, where nothing catches it. For example, "{"list":[...]}" with "[" at
-                // index 8 gives start 9 and length equal to the index of the last "]" minus 9.
+                // comes before start, length is negative: the overlay is hidden and the list and
+                // file are left as they were. For example, "{"list":[...]}" with "[" at index 8
+                // gives start 9 and length equal to the index of the last "]" minus 9.
                 int start = receive.IndexOf("[") + 1;
                 int length = receive.LastIndexOf("]") - start;
+                if (length < 0)
+                {
+                    this.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                    {
+                        gridLoading.Visibility = Visibility.Collapsed;
+                    }));
+                    return;
+                }
                 receive = receive.Substring(start, length);
                 string[] receiveArr = receive.Split(',');
                 List<MusicEntity> list = new List<MusicEntity>();
@@ -303,8 +311,26 @@ namespace BelraLix
                 }));
                 // This runs on the WebClient callback thread, not the UI thread, so the file is
                 // written even while the list is still waiting to be shown. The file is rewritten
-                // on every successful page refresh.
-                SaveMusicNameToFile(list);
+                // on every successful page refresh; a failed write is shown.
+                try
+                {
+                    SaveMusicNameToFile(list);
+                }
+                catch (Exception ex)
+                {
+                    this.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                    {
+                        System.Windows.MessageBox.Show(ex.Message);
+                    }));
+                }
+            }
+            else
+            {
+                this.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                {
+                    gridLoading.Visibility = Visibility.Collapsed;
+                    System.Windows.MessageBox.Show(e.Error.Message);
+                }));
             }
         }
 
@@ -332,11 +358,9 @@ namespace BelraLix
 
         private bool CheckMusicFileName(string fileName)
         {
-            // The pattern parses as three alternatives: "^.+\.(mp4)", "(mp3)" and "(mva)$ "
-            // followed by a literal space. A name matches if it starts with any text then ".mp4",
-            // or contains "mp3" anywhere, or contains "mva" followed by a space; input is
-            // lowercased first, so case does not matter.
-            var reg = new Regex(@"^.+\.(mp4)|(mp3)|(mva)$ ");
+            // A name matches if it ends in ".mp4", ".mp3" or ".mva" after at least one character;
+            // input is lowercased first, so case does not matter.
+            var reg = new Regex(@"^.+\.(mp4|mp3|mva)$");
             return reg.Match(fileName.ToLower()).Success;
         }
 
@@ -387,15 +411,15 @@ namespace BelraLix
         public const int GWL_EXSTYLE = -20;
 
         [System.Runtime.InteropServices.DllImport("User32.dll")]
-        public static extern void SetWindowLong(IntPtr handle, int oldStyle, long newStyle);
+        public static extern void SetWindowLong(IntPtr handle, int oldStyle, int newStyle);
         [System.Runtime.InteropServices.DllImport("User32.dll")]
-        public static extern long GetWindowLong(IntPtr handle, int style);
+        public static extern int GetWindowLong(IntPtr handle, int style);
         [System.Runtime.InteropServices.DllImport("User32.dll")]
         public static extern int SetWindowRgn(IntPtr handle, IntPtr handleRegion, bool regraw);
         [System.Runtime.InteropServices.DllImport("gdi32.dll")]
         public static extern IntPtr CreateRoundRectRgn(int x1, int y1, int x2, int y2, int width, int height);
         [System.Runtime.InteropServices.DllImport("User32.dll")]
-        public static extern bool SetLayeredWindowAttributes(IntPtr handle, ulong colorKey, byte alpha, long flags);
+        public static extern bool SetLayeredWindowAttributes(IntPtr handle, uint colorKey, byte alpha, uint flags);
 
 
         #region p2p
