@@ -32,40 +32,19 @@ namespace BelraLix
             long ret = 0;
             Int64 handle2 = 0;
             // 调用 DLL 接口
-            // Each call below returns the library's error code, negative on failure.
             ret = NativeMethods.P2PAPI_Initial();
-            if (ret < 0)
-            {
-                MessageBox.Show("P2PAPI_Initial: " + ret);
-                return;
-            }
             this.Closed += TV_Closed;
 
             // 调用获取
             ret = NativeMethods.P2PAPI_CreateInstance(&handle2);
-            if (ret < 0)
-            {
-                MessageBox.Show("P2PAPI_CreateInstance: " + ret);
-                return;
-            }
             _handle = handle2;
 
             String deviceId = "DEVICE_ID_PLACEHOLDER";
             String deviceName = "admin";
             String pwd = "PASSWORD_PLACEHOLDER";
             ret = NativeMethods.P2PAPI_Connect(handle2, deviceId, deviceName, pwd);
-            if (ret < 0)
-            {
-                MessageBox.Show("P2PAPI_Connect: " + ret);
-                return;
-            }
 
             ret = NativeMethods.P2PAPI_StartVideo(handle2);
-            if (ret < 0)
-            {
-                MessageBox.Show("P2PAPI_StartVideo: " + ret);
-                return;
-            }
 
 
             MessageBox.Show("ss");
