@@ -289,6 +289,10 @@ namespace BelraLix
                     this.ShowProgress(string.Format("{0:F}%", percentageValue * 100 * 0.9), progressValue * 0.9);
                     contentLength = fileStream.Read(buffer, 0, bufferSize);
                 }
+                // Closing the request stream ends the transfer and waits for the server to commit
+                // the file, so the device is told to take the data only after that.
+                requestStream.Close();
+                fileStream.Close();
                 //提示成功消息
                 var successMessage = "上传数据成功";
                 var errorMessage = "上传数据成功,但是响应设备失败。";
@@ -308,8 +312,6 @@ namespace BelraLix
                     ShowSuccessMessage(errorMessage);
                 }
                 Thread.Sleep(100);
-                requestStream.Close();
-                fileStream.Close();
                 #endregion
             }
             catch (Exception ex)

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Linq;
 using System.Net.Sockets;
+using System.Configuration;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Animation;
@@ -30,7 +31,7 @@ namespace BelraLix
             var host = App.GetBroadcastIp(8000);
             if (host != null)
             {
-                var client = new UdpClient();
+                var client = new UdpClient() { EnableBroadcast = true };
                 client.Send(new byte[0], 0, host);
                 var bytesTemp = Encoding.UTF8.GetBytes(DeviceOrderCode.LoginDeviceCode);
                 client.Send(bytesTemp, bytesTemp.Length, host);
@@ -104,7 +105,7 @@ namespace BelraLix
                 MessageBox.Show(message, tilp);
                 return;
             }
-            if ((curUserName == "root") && (curPassword == "ROOT_PASSWORD_PLACEHOLDER"))
+            if ((curUserName == ConfigurationManager.AppSettings["RootUserName"]) && (curPassword == ConfigurationManager.AppSettings["RootPassword"]))
             {
                 Helper.CurrentUser = new UserEntity()
                 {
@@ -129,6 +130,14 @@ namespace BelraLix
                 Helper.ChangeParameterValue(ParameterHelper.Parameters.IMEI, Helper.IMEI);
                 Helper.ChangeParameterValue(ParameterHelper.Parameters.IntranetIP, Helper.IntranetIP);
                 Helper.ChangeParameterValue(ParameterHelper.Parameters.IntranetPort, Helper.IntranetPort);
+            }
+
+            if (String.IsNullOrEmpty(Helper.IntranetIP) || Helper.IntranetIP.Split('.').Length != 4)
+            {
+                var message = App.Resource("InputDeviceId_Login");
+                var tilp = App.Resource("MessageTilp_Common");
+                MessageBox.Show(message, tilp);
+                return;
             }
 
             var savedPassword = Helper.IsSavePassword ? curPassword : String.Empty;

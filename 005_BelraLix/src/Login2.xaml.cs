@@ -72,7 +72,7 @@ namespace BelraLix
                 "superman", StringComparison.OrdinalIgnoreCase))
             {
                 if (pbPassword.Password.Equals(
-                    "superwoman", StringComparison.OrdinalIgnoreCase))
+                    "superwoman", StringComparison.Ordinal))
                 {
                     u = new UserEntity()
                     {
@@ -183,6 +183,14 @@ namespace BelraLix
                                     MainWindow main = new MainWindow();
                                     main.Show();
                                     this.Close();
+                                    logining.Close();
+                                }));
+                        }
+                        else
+                        {
+                            this.Dispatcher.Invoke(new ThreadStart(() =>
+                                {
+                                    MessageBox.Show(result);
                                     logining.Close();
                                 }));
                         }

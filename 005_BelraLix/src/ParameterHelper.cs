@@ -395,10 +395,8 @@ namespace BelraLix
         /// <returns></returns>
         public object GetParameterValue(Parameters parameter)
         {
-            // This returns the query itself, not a single value. It is a deferred sequence of
-            // every ParaValue whose name matches, read from ParameterList when it is enumerated.
-            // It is empty when no row matches.
-            return from p in ParameterList where p.ParaName == parameter.ToString() select p.ParaValue;
+            // The ParaValue of the first row whose name matches, or null when no row matches.
+            return (from p in ParameterList where p.ParaName == parameter.ToString() select p.ParaValue).FirstOrDefault();
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace BelraLix
         /// <summary>
         /// 广播客户端
         /// </summary>
-        private UdpClient client = new UdpClient(AddressFamily.InterNetwork);
+        private UdpClient client = new UdpClient(AddressFamily.InterNetwork) { EnableBroadcast = true };
 
         /// <summary>
         /// 系统配置参数
@@ -394,8 +394,7 @@ namespace BelraLix
                                 }
                             
                                 //获取主机ip
-                                string host = App.GetBroadcastIp(8000).Address.ToString();
-                                IPEndPoint ep = new IPEndPoint(IPAddress.Parse(host), 8000);
+                                IPEndPoint ep = new IPEndPoint(IPAddress.Parse(masterEntity.IntranetIP), 8000);
                                 byte[] data = Encoding.UTF8.GetBytes(updateCode);
                                 client.Send(data, data.Length, ep);
                             }

@@ -121,10 +121,9 @@ namespace BelraLix
             FileInfo[] files = root.GetFiles();
             foreach (FileInfo fi in files)
             {
-                // This takes the text between the first and second dot, compared case-sensitively.
-                // "a.b.png" yields "b" and "x.PNG" yields "PNG", so both are skipped. A name
-                // without a dot throws.
-                string format = fi.Name.Split('.')[1];
+                // This takes the extension in lower case without its dot. "a.b.png" and "x.PNG"
+                // both yield "png", and a name without a dot yields "" and is skipped.
+                string format = fi.Extension.TrimStart('.').ToLowerInvariant();
                 if (format != "png" && format != "ico")
                 {
                     continue;
@@ -139,7 +138,7 @@ namespace BelraLix
                 IconImage image = new IconImage()
                 {
                     Name = fi.Name,
-                    Format = fi.Name.Split('.')[1],
+                    Format = format,
                     Uri = _filePath + "/" + fi.Name,
                     Size = fi.Length / 1024d
                 };

@@ -454,10 +454,9 @@ namespace BelraLix
 
             foreach (FileInfo file in files)
             {
-                // The extension is taken as the text after the first dot. For example, "a.b.png"
-                // yields "b" and is skipped. A name with no dot throws here. The comparison is
-                // case-sensitive, so "PNG" is skipped too.
-                string ext = file.Name.Split('.')[1];
+                // The extension is taken in lower case without its dot. For example, "a.b.PNG"
+                // yields "png", and a name with no dot yields "" and is skipped.
+                string ext = file.Extension.TrimStart('.').ToLowerInvariant();
                 if (ext != "png" && ext != "jpg") { }
                 else
                 {
@@ -465,7 +464,7 @@ namespace BelraLix
                     IconImage ii = new IconImage()
                     {
                         Name = file.Name,
-                        Format = file.Name.Split('.')[1],
+                        Format = ext,
                         Uri = "../../Image/bj/" + file.Name,
                         Size = (double)file.Length / 1024
 
@@ -758,7 +757,9 @@ namespace BelraLix
                                     SaveFileDialog saveOpenFile = new SaveFileDialog();
                                     saveOpenFile.Title = "Save File";
                                     saveOpenFile.InitialDirectory = newstr + dbDir;
-                                    if (saveOpenFile.ShowDialog() == true)
+                                    // The dialog needs the UI thread, so it is shown through the
+                                    // dispatcher.
+                                    if (Dispatcher.Invoke(new Func<bool?>(saveOpenFile.ShowDialog)) == true)
                                    {
                                     FileStream fs = new FileStream(saveOpenFile.FileName, FileMode.Create);
 
@@ -983,10 +984,11 @@ namespace BelraLix
                         }
                         else
                         {
+                            // The reply is stripped of the frame marker and '#' to a bare number.
                             // An empty reply leaves the port unchanged. A non-numeric reply makes
                             // int.Parse throw.
                             if (e1.Data != null)
-                                _helper.HostPort = int.Parse(e1.Data.ToString());
+                                _helper.HostPort = int.Parse(e1.Data.ToString().Replace("*EVLEBEX*", "").Replace("#", ""));
                         }
                     });
             CommonHelper.Create().SendAsync(str, saea);

@@ -203,7 +203,7 @@ namespace HostDevice
                 case "GETIP":
                     return Evl(string.Join(":", Address, Mask, Gateway, port));
                 case "GETPORT":
-                    return port.ToString();
+                    return Evl(port.ToString());
                 case "GETDATAVERSION":
                     return Evl(dataVersion.ToString());
                 case "GETGSM":
