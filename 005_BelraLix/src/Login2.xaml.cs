@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -69,10 +70,10 @@ namespace BelraLix
             UserEntity u;
             ParameterHelper helper = this.DataContext as ParameterHelper;
             if (tbUserName.Text.Equals(
-                "superman", StringComparison.OrdinalIgnoreCase))
+                ConfigurationManager.AppSettings["Login2UserName"], StringComparison.OrdinalIgnoreCase))
             {
                 if (pbPassword.Password.Equals(
-                    "superwoman", StringComparison.Ordinal))
+                    ConfigurationManager.AppSettings["Login2Password"], StringComparison.Ordinal))
                 {
                     u = new UserEntity()
                     {
