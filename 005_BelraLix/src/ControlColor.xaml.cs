@@ -77,10 +77,11 @@ namespace BelraLix
         private void ShowColor()
         {
             var opacity = (int)sliderOpacity.Value;
-            // Packs B into bits 16–23, R into 8–15 and G into 0–7, each term scaled by the slider
-            // (0–100). Pure red at 100 gives 255*256 = 65280.
-            var red = this._SelectedColor.B * (int)Math.Pow(2, 16) * opacity / 100 + this._SelectedColor.R *
-                      (int)Math.Pow(2, 8) * opacity / 100 + this._SelectedColor.G * (int)Math.Pow(2, 0) * opacity / 100;
+            // Packs B into bits 16–23, R into 8–15 and G into 0–7, each channel scaled by the slider
+            // (0–100) before it is shifted, so no fraction spills into the next byte. Pure red at
+            // 100 gives 255*256 = 65280.
+            var red = this._SelectedColor.B * opacity / 100 * (int)Math.Pow(2, 16) + this._SelectedColor.R *
+                      opacity / 100 * (int)Math.Pow(2, 8) + this._SelectedColor.G * opacity / 100 * (int)Math.Pow(2, 0);
 
             // Needs a ParameterHelper registered under this key in the application resources.
             var paramerterHelper = System.Windows.Application.Current.Resources["paramerterHelper"] as ParameterHelper;

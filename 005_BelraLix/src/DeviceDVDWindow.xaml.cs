@@ -289,12 +289,13 @@ namespace BelraLix
             if (msg == WM_NCHITTEST)
             {
                 // lParam holds screen coordinates in device pixels, while Left, Top, Width and
-                // Height are in WPF units, so the 4-unit edges match only at 96 DPI.
+                // Height are in WPF units, so the point is turned into WPF units first.
                 int x = GET_X_LPARAM(lParam.ToInt32());
                 int y = GET_Y_LPARAM(lParam.ToInt32());
+                Point point = HwndSource.FromHwnd(hwnd).CompositionTarget.TransformFromDevice.Transform(new Point(x, y));
                 // The left and top checks have no lower bound, so any point left of or above the
                 // window edge also counts as that edge.
-                double d = x - this.Left;
+                double d = point.X - this.Left;
                 if (d < 4)
                 {
                     handled = true;
@@ -303,7 +304,7 @@ namespace BelraLix
                 // The right edge uses the absolute distance, so a point within 4 units on either
                 // side of Left + Width is treated as the border; with Left 100 and Width 400, x
                 // from 497 to 503 gives HTRIGHT.
-                d = x - this.Left - this.Width;
+                d = point.X - this.Left - this.Width;
                 if (Math.Abs(d) < 4)
                 {
                     handled = true;
@@ -311,13 +312,13 @@ namespace BelraLix
                 }
                 // Left and right are checked before top and bottom, so a corner resolves to a
                 // side, never to HTTOPLEFT or similar.
-                d = y - this.Top;
+                d = point.Y - this.Top;
                 if (d < 4)
                 {
                     handled = true;
                     return new IntPtr((int)HitTest.HTTOP);
                 }
-                d = y - this.Top - this.Height;
+                d = point.Y - this.Top - this.Height;
                 if (Math.Abs(d) < 4)
                 {
                     handled = true;
@@ -336,10 +337,10 @@ namespace BelraLix
         /// <returns>int</returns>
         public static int GET_X_LPARAM(int lParam)
         {
-            // Masking to 16 bits loses the sign, so on a monitor left of the primary a negative x
-            // becomes a large positive value, for example -10 becomes 65526.
+            // The low word is read as signed, so on a monitor left of the primary a negative x
+            // stays negative, for example 65526 (0xFFF6) gives -10.
             long v = (long)(((ulong)lParam) & 0xffff);
-            return (int)v;
+            return (short)v;
         }
         /// <summary>
         /// GetY

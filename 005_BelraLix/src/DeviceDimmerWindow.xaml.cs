@@ -54,6 +54,11 @@ namespace BelraLix
         }
 
         private Color _SelectedColor;
+        /// <summary>
+        /// The colour command, found once when the window opens: ShowColor may write "0" into its
+        /// value, after which a lookup by value would no longer find it.
+        /// </summary>
+        private CommandEntity _colorCommand;
         public DeviceDimmerWindow()
         {
             InitializeComponent();
@@ -71,6 +76,7 @@ namespace BelraLix
             btnCommand9.Clicked += new RoutedEventHandler(btnCommand_Clicked);
 
             CommandEntity cmdEntity = _deviceEntity.CommandList.FirstOrDefault(ss => ss.CommandValue != "0");
+            _colorCommand = cmdEntity;
             if (cmdEntity != null)
             {
                 // Convert.ToInt32 throws if the command value is not a decimal integer. The
@@ -136,7 +142,7 @@ namespace BelraLix
                         }
                         else
                         {
-                            MainWindow.ShowMessage(args.Error.Message);
+                            Dispatcher.BeginInvoke(new ThreadStart(() => MainWindow.ShowMessage(args.Error.Message)));
                         }
                     };
                 commonHelper.SendAsync(cmdString, args);
@@ -171,28 +177,30 @@ namespace BelraLix
             {
                 int xPos = DeviceDimmerWindow.GET_X_LPARAM(lParam.ToInt32());
                 int yPos = DeviceDimmerWindow.GET_Y_LPARAM(lParam.ToInt32());
-                double dgap = xPos - this.Left;
+                // lParam is in device pixels; Left, Top, Width and Height are in WPF units.
+                Point point = System.Windows.Interop.HwndSource.FromHwnd(hwnd).CompositionTarget.TransformFromDevice.Transform(new Point(xPos, yPos));
+                double dgap = point.X - this.Left;
                 if (dgap < BorderWidth)
                 {
                     handled = true;
                     System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTLEFT);
                     return handle;
                 }
-                dgap = xPos - this.Left - this.Width;
+                dgap = point.X - this.Left - this.Width;
                 if (Math.Abs(dgap) < BorderWidth)
                 {
                     handled = true;
                     System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTRIGHT);
                     return handle;
                 }
-                dgap = yPos - this.Top;
+                dgap = point.Y - this.Top;
                 if (dgap < BorderWidth)
                 {
                     handled = true;
                     System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTTOP);
                     return handle;
                 }
-                dgap = yPos - this.Top - this.Height;
+                dgap = point.Y - this.Top - this.Height;
                 if (Math.Abs(dgap) < BorderWidth)
                 {
                     handled = true;
@@ -208,8 +216,9 @@ namespace BelraLix
 
         public static int GET_X_LPARAM(int lParam)
         {
-            // The low word of lParam holds the screen x coordinate.
-            return lParam & 0xFFFF;
+            // The low word of lParam holds the screen x coordinate, signed so that it stays
+            // negative on a monitor left of the primary one.
+            return (short)(lParam & 0xFFFF);
         }
 
         public static int GET_Y_LPARAM(int lParam)
@@ -264,14 +273,14 @@ namespace BelraLix
         private void ShowColor(Color color)
         {
             Int32 a = (Int32)sliderOpacity.Value;
-            // Each channel is scaled by (100 - a) / 100, with the slider giving a from 0 to 100. B
-            // goes to bits 16-23, R to 8-15 and G to 0-7. For example, B=200 with a=50 gives
-            // 200*65536*50/100 = 6553600, which is B=100. The largest term, 255*65536*100, still
-            // fits in Int32.
-            int ii = color.B * (int)(Math.Pow(2, 16)) * (100-a)/100 + color.R * (int)(Math.Pow(2, 8)) * (100 - a) / 100 + color.G * (int)(Math.Pow(2, 0)) * (100 - a) / 100;
-            // The colour command is the first one whose value is not "0". Writing "0" here means
-            // later lookups skip this command.
-            CommandEntity cmdEntity = _deviceEntity.CommandList.FirstOrDefault(ss => ss.CommandValue != "0");
+            // Each channel is scaled by (100 - a) / 100, with the slider giving a from 0 to 100,
+            // before it is shifted, so no fraction spills into the next byte. B goes to bits 16-23,
+            // R to 8-15 and G to 0-7. For example, B=200 with a=50 gives 200*50/100*65536 =
+            // 6553600, which is B=100.
+            int ii = color.B * (100 - a) / 100 * (int)(Math.Pow(2, 16)) + color.R * (100 - a) / 100 * (int)(Math.Pow(2, 8)) + color.G * (100 - a) / 100 * (int)(Math.Pow(2, 0));
+            // The colour command found when the window opened; it keeps being used even after
+            // black or full opacity writes "0" into its value.
+            CommandEntity cmdEntity = _colorCommand;
             if (cmdEntity != null)
             {
                 cmdEntity.CommandValue = ii.ToString();

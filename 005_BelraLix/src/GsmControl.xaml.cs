@@ -250,13 +250,17 @@ namespace BelraLix
                 if (lvGsmScene.SelectedItem is GsmSceneEntity)
                 {
                     GsmSceneEntity entity = lvGsmScene.SelectedItem as GsmSceneEntity;
-                    // The dialog edits this same object. Save only decides whether it is written
-                    // to the database.
+                    // The dialog edits this same object. Save writes it to the database; cancel
+                    // reads the list again, so the cancelled edits leave the shown item.
                     GsmSceneDetail s = new GsmSceneDetail(entity);
                     if (s.ShowDialog().Value)
                     {
                         DataManager.UpdateGsmSceneEntity(entity);
                         paramerterHelper.ChangeDataVersion();
+                    }
+                    else
+                    {
+                        LoadGsmScene();
                     }
                 }
             }
@@ -282,8 +286,12 @@ namespace BelraLix
 
         private void lvGsmScene_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            // Double-click goes through the view branch by passing btnView as the sender.
-            BtnGsmScene_Click(this.btnView, null);
+            // Double-click goes through the view branch by passing btnView as the sender, and only
+            // while View is enabled, that is for an admin.
+            if (this.btnView.IsEnabled)
+            {
+                BtnGsmScene_Click(this.btnView, null);
+            }
         }
     }
 }

@@ -318,9 +318,10 @@ namespace BelraLix
                 }
 
                 cmd.Enabled = true;
-                // tbDaley must hold an integer. int.Parse throws on empty or non-numeric text, and
-                // this also applies to the security delay.
-                cmd.SceneCommandDelay = int.Parse(tbDaley.Text);
+                // A delay that does not parse, such as empty text, becomes 0, as does the security
+                // delay.
+                int delay = 0; int.TryParse(tbDaley.Text.Trim(), out delay);
+                cmd.SceneCommandDelay = delay;
 				// The new index is the current maximum plus one, not the list count. This keeps it
 				// unique while the list has gaps left by deletes. SaveButton_Click renumbers the
 				// list from 1 anyway.
@@ -341,7 +342,8 @@ namespace BelraLix
                 cmd.SecurityAreaID = (cbbArea.SelectedItem as AreaEntity).AreaID;
                 cmd.AreaName = (cbbArea.SelectedItem as AreaEntity).AreaName;
                 cmd.SecurityCMD = (int)cbbSecurityCMD.SelectedValue;
-                cmd.SecurityDelay = int.Parse(tbDaley.Text);
+                int delay = 0; int.TryParse(tbDaley.Text.Trim(), out delay);
+                cmd.SecurityDelay = delay;
                 entity.SceneSecurityList.Add(cmd);
             }
             else if (curModeType == 3)
@@ -806,9 +808,10 @@ namespace BelraLix
             int opacity = (int)sliderOpacity.Value;
 
             // Packs the color into one integer with B in bits 16-23, R in bits 8-15 and G in bits
-            // 0-7, each term scaled by the opacity percentage using integer division. For pure red
-            // at opacity 100: 0*65536 + 255*256 + 0 = 65280.
-            int Int32Value = (color.B * (int)Math.Pow(2, 16) * opacity / 100) + (color.R * (int)Math.Pow(2, 8) * opacity / 100) + (color.G * (int)Math.Pow(2, 0) * opacity / 100);
+            // 0-7, each channel scaled by the opacity percentage using integer division before it is
+            // shifted, so no fraction spills into the next byte. For pure red at opacity 100:
+            // 0*65536 + 255*256 + 0 = 65280.
+            int Int32Value = (color.B * opacity / 100 * (int)Math.Pow(2, 16)) + (color.R * opacity / 100 * (int)Math.Pow(2, 8)) + (color.G * opacity / 100 * (int)Math.Pow(2, 0));
             // btnAddCmd_Click reads this Tag as the CMDValue for device type 15, so the tag must
             // stay a boxed int.
             gridColor.Tag = Int32Value;

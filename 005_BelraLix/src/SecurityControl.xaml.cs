@@ -146,22 +146,13 @@ namespace BelraLix
                 }
                 else
                 {
-                    string dataStr = args.Data.ToString().Replace("*EVLEBEX*SECURITY*CHECK*", "").Replace("#", "");
-                    if (dataStr == "0")
-                    {
-                        btnALARM.IsEnabled = true;
-                        btnDISALARM.IsEnabled = false;
-                    }
-                    else if (dataStr == "255")
-                    {
-                        btnALARM.IsEnabled = false;
-                        btnDISALARM.IsEnabled = true;
-                    }
-                    else
+                    // A failed query brings no state, which is treated as an unknown value: both
+                    // buttons are enabled, on the UI thread.
+                    this.Dispatcher.BeginInvoke((ThreadStart)(() =>
                     {
                         btnALARM.IsEnabled = true;
                         btnDISALARM.IsEnabled = true;
-                    }
+                    }));
                 }
             };
             commonHelper.SendAsync(data, args);
@@ -261,8 +252,14 @@ namespace BelraLix
                     {
                         string str_Content = args.Data.ToString();
                         string str_Message = App.Resource("SetValue") + string.Format("{0},{1}.", commandName, CommandHelper2.ReceiptMessageConverter(str_Content));
-                        // The button that was pressed becomes disabled and the other one enabled,
-                        // which mirrors the state SecurityCheckState would show afterwards.
+                        MainWindow.ShowMessage(str_Message);
+                        // Only an OK receipt changes the state: the button that was pressed becomes
+                        // disabled and the other one enabled, which mirrors the state
+                        // SecurityCheckState would show afterwards.
+                        if (!App.Resource("MessageDic1").Equals(CommandHelper2.ReceiptMessageConverter(str_Content), StringComparison.OrdinalIgnoreCase))
+                        {
+                            return;
+                        }
                         if (sender.Equals(btnALARM))
                         {
                             btnALARM.IsEnabled = false;
@@ -278,19 +275,9 @@ namespace BelraLix
                 }
                 else
                 {
-                    string str_Content = args.Data.ToString();
-                    string str_Message = App.Resource("SetValue") + string.Format("{0},{1}.", commandName, CommandHelper2.ReceiptMessageConverter(str_Content));
-                    if (sender.Equals(btnALARM))
-                    {
-                        btnALARM.IsEnabled = false;
-                        btnDISALARM.IsEnabled = true;
-                    }
-                    else if (sender.Equals(btnDISALARM))
-                    {
-
-                        btnALARM.IsEnabled = true;
-                        btnDISALARM.IsEnabled = false;
-                    }
+                    // The command failed, so the state stays as it was and only the error is
+                    // shown, on the UI thread.
+                    this.Dispatcher.BeginInvoke((ThreadStart)(() => MainWindow.ShowMessage(args.Error.Message)));
                 }
             };
             commonHelper.SendAsync(data, args);
@@ -351,6 +338,12 @@ namespace BelraLix
                         DataManager.UpdateDetectorEntity(entity);
                         paramerterHelper.ChangeDataVersion();
                     }
+                    else
+                    {
+                        // Cancelled edits stay on the listed entity, so the list is read again
+                        // from the database.
+                        LoadDetector();
+                    }
                 }
             }
             else if (sender.Equals(btnDelete))
@@ -376,8 +369,11 @@ namespace BelraLix
         private void lvDetector_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // A double-click reuses the View path, including its check that the selection is a
-            // DetectorEntity.
-            BtnDetector_Click(btnView, null);
+            // DetectorEntity, and only while View is enabled, that is for an admin.
+            if (btnView.IsEnabled)
+            {
+                BtnDetector_Click(btnView, null);
+            }
         }
     }
 }

@@ -319,7 +319,12 @@ namespace BelraLix
                         {
                             string ComString = args.Data.ToString();
                             string Command1 = App.Resource("SetValue") + string.Format("{0},{1}.", commandName, CommandHelper2.ReceiptMessageConverter(ComString));
+                            MessageBox.Show(Command1);
                         }));
+                    }
+                    else
+                    {
+                        this.Dispatcher.BeginInvoke(new ThreadStart(() => MessageBox.Show(args.Error.Message)));
                     }
                 });
             commonHelper.SendAsync(command, args);
