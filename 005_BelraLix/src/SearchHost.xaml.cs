@@ -87,7 +87,11 @@ namespace BelraLix
         private void BtnSearchClick(object sender, RoutedEventArgs e)
         {
             //获取ip地址，发送一次空包，让windows机器进入防火墙判断。
-            string localIp = App.GetBroadcastIp(8000).Address.ToString();
+            // GetBroadcastIp gives null when HostIP/HostSubnetMask do not parse, and then nothing
+            // is searched.
+            IPEndPoint host = App.GetBroadcastIp(8000);
+            if (host == null) return;
+            string localIp = host.Address.ToString();
             client.Send(new byte[0],0,new IPEndPoint(IPAddress.Parse(localIp),8000));
             //发送广播消息开始接收。
             ThreadPool.QueueUserWorkItem((o)=>{
