@@ -109,15 +109,15 @@ namespace AutoProgram
                     byte[] buff = new byte[packsize];
                     FileStream fileStream;//下载的文件
 
-                    string playProgarm = AppDomain.CurrentDomain.BaseDirectory + "UpdatePc.zip";
-                    if (File.Exists(playProgarm))
+                    string packagePath = AppDomain.CurrentDomain.BaseDirectory + "UpdatePc.zip";
+                    if (File.Exists(packagePath))
                     {
-                        fileStream = File.OpenWrite(playProgarm);
+                        fileStream = File.OpenWrite(packagePath);
                         fileStream.Seek(fileStream.Length, SeekOrigin.Current);
                     }
                     else
                     {
-                        fileStream = File.Create(playProgarm);
+                        fileStream = File.Create(packagePath);
                     }
                     try
                     {
