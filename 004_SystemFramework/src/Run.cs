@@ -39,9 +39,8 @@ namespace SystemFramework
             if (CurILogin == null)
                 return;
 
-            bool IsShowMainWindow = CurILogin.IsCanShowMainWindow();
             // Granted access with no main window does nothing beyond the earlier console message.
-            if (IsShowMainWindow && CurMainWindow != null)
+            if (CurILogin.IsCanShowMainWindow() && CurMainWindow != null)
                 CurMainWindow.GetMainWindow.Show();
         }
     }
