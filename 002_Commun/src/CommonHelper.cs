@@ -106,8 +106,7 @@ namespace Commun
         /// <returns>IP地址</returns>
         private IPAddress[] GetIPByDNS(string hostNameOrAddress)
         {
-            IPAddress[] iParr = Dns.GetHostAddresses(hostNameOrAddress);
-            return iParr;
+            return Dns.GetHostAddresses(hostNameOrAddress);
         }
 
         /// <summary>
@@ -242,9 +241,8 @@ namespace Commun
                     byte[] buffer = System.Text.Encoding.Default.GetBytes(message);
                     // Returns as soon as the bytes are handed to the socket. The reply is only
                     // delivered through the receive loop, so the returned string is always empty.
-                    int resultLen = tcpClient.Client.Send(buffer);
-                    string result = string.Empty;
-                    return result;
+                    tcpClient.Client.Send(buffer);
+                    return string.Empty;
                 }
                 else
                 {
@@ -267,7 +265,7 @@ namespace Commun
                     // still finds the args stored.
                     _isRevice = true;
                     _socketAsyncEventArgs = args;
-                    var result = Send(message, 5000);
+                    Send(message, 5000);
                 }
                 catch (Exception ex)
                 {
@@ -288,7 +286,7 @@ namespace Commun
                 {
                     _isRevice = true;
                     _socketAsyncEventArgs = args;
-                    var result = Send(message, receiveTimeout);
+                    Send(message, receiveTimeout);
                 }
                 catch (Exception ex)
                 {

@@ -33,8 +33,7 @@ namespace Commun
         public static string GetUft8String(string Value)
         {
             Byte[] encodedBytes = System.Text.Encoding.UTF8.GetBytes(Value);
-            string utf8result = System.Text.Encoding.UTF8.GetString(encodedBytes);
-            return utf8result;
+            return System.Text.Encoding.UTF8.GetString(encodedBytes);
         }
     }
 }

@@ -37,8 +37,7 @@ namespace Commun
                 {
                     using (StreamReader sr = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
                     {
-                        string responseText = sr.ReadToEnd();
-                        records.StringValue = responseText;
+                        records.StringValue = sr.ReadToEnd();
                         return records;
                     }
                 }
@@ -67,8 +66,7 @@ namespace Commun
                 {
                     using (StreamReader sr = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
                     {
-                        string responseText = sr.ReadToEnd();
-                        records.StringValue = responseText;
+                        records.StringValue = sr.ReadToEnd();
                         return records;
                     }
                 }
@@ -86,8 +84,7 @@ namespace Commun
             try
             {
                 string content;
-                string url = "http://www.ip138.com/ip2city.asp";
-                WebRequest request = WebRequest.Create(url);
+                WebRequest request = WebRequest.Create("http://www.ip138.com/ip2city.asp");
                 request.Method = "Get";
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.Timeout = 10000;

@@ -26,8 +26,7 @@ namespace Commun
                 StringReader deserializeReader = new StringReader(JsonValue);
                 JsonTextReader jsonReader = new JsonTextReader(deserializeReader);
                 JsonSerializer se = new JsonSerializer();
-                Dictionary<string, object> Records = se.Deserialize<Dictionary<string, object>>(jsonReader);
-                return Records;
+                return se.Deserialize<Dictionary<string, object>>(jsonReader);
             }
             catch (System.Exception ex)
             {

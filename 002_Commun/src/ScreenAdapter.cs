@@ -137,8 +137,7 @@ namespace Commun
 
         public void SetWindowState()
         {
-            ScreenState state = this.WindowState;
-            if (state == ScreenState.Normal)
+            if (this.WindowState == ScreenState.Normal)
             {
                 this.WindowState = ScreenState.Max;
             }

@@ -27,8 +27,7 @@ namespace Commun
 
                 byte[] ResultBytes = new byte[1024];
                 int lengh = ReadReply(networkStream, ref ResultBytes);
-                string resultvalue = BytesConvetToString(ResultBytes, lengh);
-                result.StringValue = resultvalue;
+                result.StringValue = BytesConvetToString(ResultBytes, lengh);
 
                 networkStream.Close();
                 tcpClient.Close();
@@ -53,8 +52,7 @@ namespace Commun
 
                 byte[] ResultBytes = new byte[1024];
                 int lengh = ReadReply(networkStream, ref ResultBytes);
-                string resultvalue = BytesConvetToString(ResultBytes, lengh);
-                result.StringValue = resultvalue;
+                result.StringValue = BytesConvetToString(ResultBytes, lengh);
 
                 networkStream.Close();
                 tcpClient.Close();
@@ -72,8 +70,7 @@ namespace Commun
         {
             try
             {
-                Byte[] Asciibytes = Encoding.UTF8.GetBytes(message);
-                return Asciibytes;
+                return Encoding.UTF8.GetBytes(message);
             }
             catch (Exception)
             {
@@ -140,8 +137,7 @@ namespace Commun
                 var cs = str.ToCharArray();
                 for (int x = 0; x < cs.Length; x++)
                 {
-                    int i = cs[x];
-                    bytes[x + 8] = (byte)i;
+                    bytes[x + 8] = (byte)cs[x];
                 }
             }
             return bytes;

@@ -24,8 +24,7 @@ namespace Commun
         {
             get
             {
-                bool result = (Environment.OSVersion.Version.Major > 6);       
-                return result;
+                return Environment.OSVersion.Version.Major > 6;
             }
         }
 
@@ -53,8 +52,7 @@ namespace Commun
 
                 Margins m = GetDpiMargins(hwnd, Left, Right, Top, Bottom);
 
-                int result = DwmExtendFrameIntoClientArea(hwnd, ref m);
-                return result;
+                return DwmExtendFrameIntoClientArea(hwnd, ref m);
             }
             catch (Exception ex)
             {
