@@ -10,24 +10,24 @@ namespace Commun
     {
         public StringResult HttpRequestData(string url, string postcontent, int timeout = 3000)
         {
-            StringResult records = new StringResult();
-            var btBodyCookies = UTF8Encoding.UTF8.GetBytes(postcontent);
+            StringResult result = new StringResult();
+            var bodyBytes = UTF8Encoding.UTF8.GetBytes(postcontent);
             HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.ContentLength = btBodyCookies.Length;
+            request.ContentLength = bodyBytes.Length;
             request.Timeout = timeout;
             try
             {
                 using (Stream stream = request.GetRequestStream())
                 {
-                    stream.Write(btBodyCookies, 0, btBodyCookies.Length);
+                    stream.Write(bodyBytes, 0, bodyBytes.Length);
                 }
             }
             catch (Exception ex)
             {
-                records.ErrorMessage = ex.Message;
-                return records;
+                result.ErrorMessage = ex.Message;
+                return result;
             }
 
             try
@@ -37,23 +37,23 @@ namespace Commun
                 {
                     using (StreamReader sr = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
                     {
-                        records.StringValue = sr.ReadToEnd();
-                        return records;
+                        result.StringValue = sr.ReadToEnd();
+                        return result;
                     }
                 }
             }
             catch (Exception ex)
             {
                 Logs.LogWrite(ex);
-                records.ErrorMessage = ex.Message;
-                return records;
+                result.ErrorMessage = ex.Message;
+                return result;
             }
 
         }
 
         public StringResult HttpRequestData(string url, int timeout = 30000)
         {
-            StringResult records = new StringResult();
+            StringResult result = new StringResult();
 
             HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
             request.Method = "POST";
@@ -66,16 +66,16 @@ namespace Commun
                 {
                     using (StreamReader sr = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
                     {
-                        records.StringValue = sr.ReadToEnd();
-                        return records;
+                        result.StringValue = sr.ReadToEnd();
+                        return result;
                     }
                 }
             }
             catch (Exception ex)
             {
                 Logs.LogWrite(ex);
-                records.ErrorMessage = ex.Message;
-                return records;
+                result.ErrorMessage = ex.Message;
+                return result;
             }
         }
 
@@ -98,11 +98,9 @@ namespace Commun
                 }
                 if (string.IsNullOrEmpty(content))
                     return null;
-                int m = content.IndexOf("[");
-                int n = content.IndexOf("]");
-                int num = n - m;
-                string ip = content.Substring(m + 1, num - 1);
-                return ip;
+                int start = content.IndexOf("[");
+                int end = content.IndexOf("]");
+                return content.Substring(start + 1, end - start - 1);
             }
             catch (Exception ex)
             {
