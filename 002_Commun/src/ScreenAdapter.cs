@@ -42,20 +42,20 @@ namespace Commun
                     double left = GetLeft(this.CurWindow.Width);
                     double top = GetTop(this.CurWindow.Height);
 
-                    DoubleAnimation ImgHeigthAnimation = new DoubleAnimation
+                    DoubleAnimation leftAnimation = new DoubleAnimation
                     {
                         Duration = System.TimeSpan.FromMilliseconds(800),
                         To = left,                                      //最终位置
                     };
 
-                    DoubleAnimation ImgWidthAnimation = new DoubleAnimation
+                    DoubleAnimation topAnimation = new DoubleAnimation
                     {
                         Duration = System.TimeSpan.FromMilliseconds(800),
                         To = top,                                 //最终位置
                     };
 
-                    this.CurWindow.BeginAnimation(Window.LeftProperty, ImgHeigthAnimation);
-                    this.CurWindow.BeginAnimation(Window.TopProperty, ImgWidthAnimation);
+                    this.CurWindow.BeginAnimation(Window.LeftProperty, leftAnimation);
+                    this.CurWindow.BeginAnimation(Window.TopProperty, topAnimation);
                 }
                 if (_windowState == ScreenState.Max)
                 {
@@ -64,20 +64,20 @@ namespace Commun
                     double left = GetLeft(this.CurWindow.Width);
                     double top = GetTop(this.CurWindow.Height);
 
-                    DoubleAnimation ImgHeigthAnimation = new DoubleAnimation
+                    DoubleAnimation leftAnimation = new DoubleAnimation
                     {
                         Duration = System.TimeSpan.FromMilliseconds(800),
                         To = left,                                      //最终位置
                     };
 
-                    DoubleAnimation ImgWidthAnimation = new DoubleAnimation
+                    DoubleAnimation topAnimation = new DoubleAnimation
                     {
                         Duration = System.TimeSpan.FromMilliseconds(800),
                         To = top,                                 //最终位置
                     };
 
-                    this.CurWindow.BeginAnimation(Window.LeftProperty, ImgHeigthAnimation);
-                    this.CurWindow.BeginAnimation(Window.TopProperty, ImgWidthAnimation);
+                    this.CurWindow.BeginAnimation(Window.LeftProperty, leftAnimation);
+                    this.CurWindow.BeginAnimation(Window.TopProperty, topAnimation);
                 }
 
             }

@@ -29,9 +29,9 @@ namespace Commun
         }
 
 
-        public static Margins GetDpiMargins(IntPtr Windows, int Left, int Right, int Top, int Bottom)
+        public static Margins GetDpiMargins(IntPtr hwnd, int Left, int Right, int Top, int Bottom)
         {
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(Windows);    //get   dpi   by  the  graphics   object   of  WinForm
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(hwnd);    //get   dpi   by  the  graphics   object   of  WinForm
             float dpix = g.DpiX;
             float dpiy = g.DpiY;
             Margins m = new Margins()
