@@ -24,15 +24,14 @@ namespace Commun
         {
             get
             {
-                bool result = (Environment.OSVersion.Version.Major > 6);       
-                return result;
+                return Environment.OSVersion.Version.Major > 6;
             }
         }
 
 
-        public static Margins GetDpiMargins(IntPtr Windows, int Left, int Right, int Top, int Bottom)
+        public static Margins GetDpiMargins(IntPtr hwnd, int Left, int Right, int Top, int Bottom)
         {
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(Windows);    //get   dpi   by  the  graphics   object   of  WinForm
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(hwnd);    //get   dpi   by  the  graphics   object   of  WinForm
             float dpix = g.DpiX;
             float dpiy = g.DpiY;
             Margins m = new Margins()
@@ -53,8 +52,7 @@ namespace Commun
 
                 Margins m = GetDpiMargins(hwnd, Left, Right, Top, Bottom);
 
-                int result = DwmExtendFrameIntoClientArea(hwnd, ref m);
-                return result;
+                return DwmExtendFrameIntoClientArea(hwnd, ref m);
             }
             catch (Exception ex)
             {
