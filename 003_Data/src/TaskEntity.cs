@@ -169,8 +169,7 @@ namespace Data
                 {
                     string filePath = curPath + "\\UserImages\\" + this._imgIco;
                     // Relative or absolute is accepted; the path built above is always absolute.
-                    BitmapImage img = new BitmapImage(new Uri(filePath, UriKind.RelativeOrAbsolute));
-                    return img;
+                    return new BitmapImage(new Uri(filePath, UriKind.RelativeOrAbsolute));
                 }
             }
         }
