@@ -141,8 +141,7 @@ namespace BelraLix
 
 
                 string where = string.Format(" And DevID={0}", entity.ID);
-                List<ComcmdEntity> ListComcmd = DataManager.GetComcmdEntityList(where, string.Empty);
-                entity.ListComcmd = ListComcmd;
+                entity.ListComcmd = DataManager.GetComcmdEntityList(where, string.Empty);
                 lvComcmd.ItemsSource = entity.ListComcmd;
             }
             // LoadBaseData runs before DataContext is set, while isInit is still true. Its combo
@@ -227,8 +226,7 @@ namespace BelraLix
             }
 
             _ListDeviceTypeGrp = DataManager.GetDeviceTypeGrpEntityList(string.Empty, string.Empty);
-            string wheredtc = " And Enabled=1 ";
-            _ListDeviceTypeCfg = DataManager.GetDeviceTypeEntityList(wheredtc, string.Empty);
+            _ListDeviceTypeCfg = DataManager.GetDeviceTypeEntityList(" And Enabled=1 ", string.Empty);
 
             List<DeviceTypeGrpEntity> grpList = _ListDeviceTypeGrp.OrderBy(ss => ss.Index).ToList();
             this.cbbDeviceTypeParent.ItemsSource = grpList;
@@ -285,8 +283,7 @@ namespace BelraLix
             // The type list is filtered by the device's own category. For a new device, or one
             // whose type is not found among enabled types, it uses the first category in Index
             // order. With no categories, deviceGRPID is 0 and the list is normally empty.
-            var tlist = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
-            cbbDeviceType.ItemsSource = tlist;
+            cbbDeviceType.ItemsSource = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
 
             if (_entity.DeviceTypeID > 0)
             {
@@ -314,8 +311,7 @@ namespace BelraLix
                 {
                     // Only the trimmed copy is checked. The stored IrdaModule keeps any
                     // surrounding whitespace.
-                    var b = StringValueIsNum(_entity.IrdaModule.Trim());
-                    if (!b)
+                    if (!StringValueIsNum(_entity.IrdaModule.Trim()))
                     {
                         MessageBox.Show("无法保存数据,因为模组号内容只能为全部数字。");
                         return;
@@ -379,8 +375,7 @@ namespace BelraLix
             {
                 int deviceGRPID = (cbbDeviceTypeParent.SelectedItem as DeviceTypeGrpEntity).ID;
 
-                var alist = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
-                this.cbbDeviceType.ItemsSource = alist;
+                this.cbbDeviceType.ItemsSource = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
                 this.cbbDeviceType.SelectedIndex = 0;
                 if (deviceGRPID == 5)//摄像头特殊处理
                 {
@@ -497,7 +492,6 @@ namespace BelraLix
         {
             try
             {
-                var mod = this.DataContext as DeviceEntity;
 
 
                 CommandEntity c = (lvCMD.SelectedItem as CommandEntity);
@@ -991,8 +985,7 @@ namespace BelraLix
                 var curModeIdEntity = this.LockUserModel.ModeIds.Where(p =>p.SceneId == Convert.ToInt32(curModeID));
                 if (curModeIdEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.ModeIds.IndexOf(curModeIdEntity.First());
-                    sceneComboBox.SelectedIndex = tempIndex;
+                    sceneComboBox.SelectedIndex = this.LockUserModel.ModeIds.IndexOf(curModeIdEntity.First());
                 }
             }
 
@@ -1005,8 +998,7 @@ namespace BelraLix
                 var curAutoEntity = this.LockUserModel.AutoDisArms.Where(p => p.AutoDisArmDisplay == curAutoDisArm);
                 if (curAutoEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.AutoDisArms.IndexOf(curAutoEntity.First());
-                    autoDisArmComboBox.SelectedIndex = tempIndex;
+                    autoDisArmComboBox.SelectedIndex = this.LockUserModel.AutoDisArms.IndexOf(curAutoEntity.First());
                 }
             }
 
@@ -1016,8 +1008,7 @@ namespace BelraLix
                 var curEnableEntity = this.LockUserModel.Enables.Where(p => p.EnableDisplay == curEnable);
                 if (curEnableEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.Enables.IndexOf(curEnableEntity.First());
-                    enableComboBox.SelectedIndex = tempIndex;
+                    enableComboBox.SelectedIndex = this.LockUserModel.Enables.IndexOf(curEnableEntity.First());
                 }
             }
 
@@ -1027,8 +1018,7 @@ namespace BelraLix
                 var curPushEntity = this.LockUserModel.PushEvents.Where(p => p.PushEventDisplay == curPushEvent);
                 if (curPushEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.PushEvents.IndexOf(curPushEntity.First());
-                    pushEventComboBox.SelectedIndex = tempIndex;
+                    pushEventComboBox.SelectedIndex = this.LockUserModel.PushEvents.IndexOf(curPushEntity.First());
                 }
             }
         }

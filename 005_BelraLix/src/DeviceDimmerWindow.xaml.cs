@@ -183,29 +183,25 @@ namespace BelraLix
                 if (dgap < BorderWidth)
                 {
                     handled = true;
-                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTLEFT);
-                    return handle;
+                    return new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTLEFT);
                 }
                 dgap = point.X - this.Left - this.Width;
                 if (Math.Abs(dgap) < BorderWidth)
                 {
                     handled = true;
-                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTRIGHT);
-                    return handle;
+                    return new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTRIGHT);
                 }
                 dgap = point.Y - this.Top;
                 if (dgap < BorderWidth)
                 {
                     handled = true;
-                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTTOP);
-                    return handle;
+                    return new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTTOP);
                 }
                 dgap = point.Y - this.Top - this.Height;
                 if (Math.Abs(dgap) < BorderWidth)
                 {
                     handled = true;
-                    System.IntPtr handle = new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTBOTTOM);
-                    return handle;
+                    return new System.IntPtr((int)DeviceDimmerWindow.HitTest.HTBOTTOM);
                 }
             }
 
@@ -247,8 +243,7 @@ namespace BelraLix
 
         private void imgColorPicker_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Color selectedColor = imgColorPicker.SelectedColor;
-            _SelectedColor = selectedColor;
+            _SelectedColor = imgColorPicker.SelectedColor;
             ShowColor(_SelectedColor);
         }
 
@@ -258,8 +253,7 @@ namespace BelraLix
             if (border == null) return;
             // A SolidColorBrush's ToString yields a "#AARRGGBB" string, which ColorConverter turns
             // back into a Color.
-            Color myColor = (Color)ColorConverter.ConvertFromString(border.Background.ToString());
-            _SelectedColor = myColor;
+            _SelectedColor = (Color)ColorConverter.ConvertFromString(border.Background.ToString());
             ShowColor(_SelectedColor);
         }
 

@@ -13,8 +13,7 @@ namespace BelraLix
             // Fixed text with no IMEI, unlike the other commands.
             get
             {
-                string text = "*HA*V1*ASK*ALL*CLIENT*CRC#";
-                return text;
+                return "*HA*V1*ASK*ALL*CLIENT*CRC#";
             }
         }
 
@@ -24,9 +23,7 @@ namespace BelraLix
         public static string UpLoadDataRequestCode()
         {
             // The IMEI is read on every call, so a changed IMEI takes effect on the next command.
-            string text = $"*HA*1*{App.ParameterHelper.IMEI}*DATABASE*UPLOAD#";
-
-            return text;
+            return $"*HA*1*{App.ParameterHelper.IMEI}*DATABASE*UPLOAD#";
         }
 
         /// <summary>
@@ -34,9 +31,7 @@ namespace BelraLix
         /// </summary>
         public static string UpLoadDataResponseCode()
         {
-            string text = $"*HA*1*{App.ParameterHelper.IMEI}*DATABASE*OK#";
-
-            return text;
+            return $"*HA*1*{App.ParameterHelper.IMEI}*DATABASE*OK#";
         }
 
         /// <summary>
@@ -46,8 +41,7 @@ namespace BelraLix
         {
             // Fields are '*'-separated and end with '#'. IMEI X, area 3, type 5, device 7 gives
             // "*HA*1*X*CMDSTUDY*3*5*7*0#". Arguments are inserted unchanged.
-            string result = string.Format("*HA*1*{0}*CMDSTUDY*{1}*{2}*{3}*0#", App.ParameterHelper.IMEI, AreaId, DevtypeId, DevId);
-            return result;
+            return string.Format("*HA*1*{0}*CMDSTUDY*{1}*{2}*{3}*0#", App.ParameterHelper.IMEI, AreaId, DevtypeId, DevId);
         }
 
 
@@ -56,8 +50,7 @@ namespace BelraLix
         /// </summary>
         public static string GetAreaDeviceState(string AreaId)
         {
-            string text = string.Format("*HA*1*{0}*STATE*2*{1}#", App.ParameterHelper.IMEI, AreaId);
-            return text;
+            return string.Format("*HA*1*{0}*STATE*2*{1}#", App.ParameterHelper.IMEI, AreaId);
         }
 
         /// <summary>
@@ -65,8 +58,7 @@ namespace BelraLix
         /// </summary>
         public static string GetDeleteDeviceTypeIdOrder(string DeviceId)
         {
-            string result = string.Format("*HA*1*{0}*DATABASE*DEL*LOCK*{1}#", App.ParameterHelper.IMEI, DeviceId);
-            return result;
+            return string.Format("*HA*1*{0}*DATABASE*DEL*LOCK*{1}#", App.ParameterHelper.IMEI, DeviceId);
         }
 
 

@@ -39,8 +39,7 @@ namespace BelraLix
             // The filter fragment starts with "And" and is appended to the data layer's query; the
             // id is an int, so only digits are inserted.
             string param = string.Format("And DeviceGRPID={0}", CurDeviceTypeId);
-            List<DeviceTypeEntity> devices = DataManager.GetDeviceTypeEntityList(param, string.Empty);
-            tvDevice.ItemsSource = devices;
+            tvDevice.ItemsSource = DataManager.GetDeviceTypeEntityList(param, string.Empty);
         }
 
         /// <summary>

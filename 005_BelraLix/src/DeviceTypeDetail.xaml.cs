@@ -60,7 +60,7 @@ namespace BelraLix
         {
             // The type's own commands, the ones NewCommand_Click inserts under its ID; commands that
             // devices own are edited in DeviceDetail.
-            listCommandCfg = DataManager.GetCommandEntityList((string)" And DeviceID=0 And DeviceTypeID=" + this._entity.ID, (string)"");
+            listCommandCfg = DataManager.GetCommandEntityList(" And DeviceID=0 And DeviceTypeID=" + this._entity.ID, "");
             lvCMD.ItemsSource = listCommandCfg;
         }
 
@@ -69,7 +69,6 @@ namespace BelraLix
         /// </summary>
         private void LoadBaseData()
         {
-            string tisql = "";
             // Empty filter and order arguments load every group, which is then sorted by Index for
             // the combo box.
             _ListDeviceTypeGrp = DataManager.GetDeviceTypeGrpEntityList(string.Empty, string.Empty);

@@ -203,8 +203,7 @@ namespace BelraLix
                                     // The master host cannot be deleted.
                                     if (entity.devID == "0")
                                     {
-                                        string strShow = App.Resource("DeleteHost_HostControl");
-                                        MessageBox.Show(strShow);
+                                        MessageBox.Show(App.Resource("DeleteHost_HostControl"));
                                         return;
                                     }
                                     // The database delete runs before the list update, and the
@@ -339,8 +338,7 @@ namespace BelraLix
                             entity.IP = str[6];
                             // The list is read on this pool thread while the UI thread may change
                             // it. The lock only keeps the receive loops apart from each other.
-                            var list = _hostEntityList.Where(p => p.devID == entity.devID);
-                            HostEntity curHostEntity = list.FirstOrDefault();
+                            HostEntity curHostEntity = _hostEntityList.Where(p => p.devID == entity.devID).FirstOrDefault();
                             List<string> lstSql = new List<string>();
                             // A device id already listed is updated in place, so a repeated reply
                             // does not add a second row. It keeps the name it already has.
