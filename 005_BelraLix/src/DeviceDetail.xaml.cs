@@ -197,7 +197,7 @@ namespace BelraLix
 
             // The context menu is not in the window's visual tree. It gets the window as its
             // DataContext here so that {Binding CancelSelectCommand} resolves.
-            this.menu1.DataContext = this;
+            this.cancelSelectMenuItem.DataContext = this;
             GetLockDeviceViewData();
             #endregion
 
@@ -443,7 +443,7 @@ namespace BelraLix
                 }
 
                 // The new Index is one more than the current maximum, and 1 for an empty list.
-                int i = mod.CommandList.Count == 0 ? 1 : mod.CommandList.Max(f => f.Index) + 1;
+                int newIndex = mod.CommandList.Count == 0 ? 1 : mod.CommandList.Max(f => f.Index) + 1;
                 CommandEntity com = new CommandEntity();
                 com.DeviceName = cbbDeviceTypeParent.Text;
                 com.DeviceTypeID = mod.DeviceTypeID;
@@ -451,7 +451,7 @@ namespace BelraLix
                 com.CommandDisplayName = "";
                 com.CommandName = "";
                 com.Enabled = true;
-                com.Index = i;
+                com.Index = newIndex;
                 string value = "1";
 
 
@@ -1163,10 +1163,10 @@ namespace BelraLix
             var tbl = result.DataTableValue;
             for (int i = 0; i < tbl.Rows.Count; i++)
             {
-                var row = new IrdaLibEntity();
-                row.Id = Convert.ToInt32(tbl.Rows[i][0]);
-                row.Name = tbl.Rows[i][1].ToString();
-                irdaLibs.Add(row);
+                var irdaLib = new IrdaLibEntity();
+                irdaLib.Id = Convert.ToInt32(tbl.Rows[i][0]);
+                irdaLib.Name = tbl.Rows[i][1].ToString();
+                irdaLibs.Add(irdaLib);
             }
             brandsCombo.ItemsSource = irdaLibs;
         }

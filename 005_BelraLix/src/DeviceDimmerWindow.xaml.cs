@@ -81,14 +81,14 @@ namespace BelraLix
             {
                 // Convert.ToInt32 throws if the command value is not a decimal integer. The
                 // constructor does not catch it.
-                int ii = Convert.ToInt32(cmdEntity.CommandValue);
+                int colorValue = Convert.ToInt32(cmdEntity.CommandValue);
                 Color myColor = new Color();
                 myColor.A = 255;
                 // The stored value packs B in bits 16-23, R in 8-15 and G in 0-7, not in RGB
                 // order. ShowColor must keep the same layout.
-                myColor.B = (byte)(((ii) >> 16) & 0xFF);
-                myColor.R = (byte)(((ii) >> 8) & 0xFF);
-                myColor.G = (byte)((ii) & 0xFF);
+                myColor.B = (byte)(((colorValue) >> 16) & 0xFF);
+                myColor.R = (byte)(((colorValue) >> 8) & 0xFF);
+                myColor.G = (byte)((colorValue) & 0xFF);
                 gridColor.Background = new SolidColorBrush(myColor);
                 _SelectedColor = myColor;
             }
@@ -147,11 +147,11 @@ namespace BelraLix
                     };
                 commonHelper.SendAsync(cmdString, args);
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
                 // This catches only failures while building or starting the send. Exceptions
                 // inside the completion callback do not reach it.
-                MessageBox.Show(msg.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -266,18 +266,18 @@ namespace BelraLix
 
         private void ShowColor(Color color)
         {
-            Int32 a = (Int32)sliderOpacity.Value;
-            // Each channel is scaled by (100 - a) / 100, with the slider giving a from 0 to 100,
-            // before it is shifted, so no fraction spills into the next byte. B goes to bits 16-23,
-            // R to 8-15 and G to 0-7. For example, B=200 with a=50 gives 200*50/100*65536 =
-            // 6553600, which is B=100.
-            int ii = color.B * (100 - a) / 100 * (int)(Math.Pow(2, 16)) + color.R * (100 - a) / 100 * (int)(Math.Pow(2, 8)) + color.G * (100 - a) / 100 * (int)(Math.Pow(2, 0));
+            Int32 dimming = (Int32)sliderOpacity.Value;
+            // Each channel is scaled by (100 - dimming) / 100, with the slider giving dimming from
+            // 0 to 100, before it is shifted, so no fraction spills into the next byte. B goes to
+            // bits 16-23, R to 8-15 and G to 0-7. For example, B=200 with dimming=50 gives
+            // 200*50/100*65536 = 6553600, which is B=100.
+            int colorValue = color.B * (100 - dimming) / 100 * (int)(Math.Pow(2, 16)) + color.R * (100 - dimming) / 100 * (int)(Math.Pow(2, 8)) + color.G * (100 - dimming) / 100 * (int)(Math.Pow(2, 0));
             // The colour command found when the window opened; it keeps being used even after
             // black or full opacity writes "0" into its value.
             CommandEntity cmdEntity = _colorCommand;
             if (cmdEntity != null)
             {
-                cmdEntity.CommandValue = ii.ToString();
+                cmdEntity.CommandValue = colorValue.ToString();
                 // This sends a command to the device on every slider step and every colour pick,
                 // not only on confirmation.
                 ExcuteCommand(cmdEntity);
@@ -285,9 +285,9 @@ namespace BelraLix
 
             Color myColor = new Color();
             myColor.A = 255;
-            myColor.B = (byte)(((ii) >> 16) & 0xFF);
-            myColor.R = (byte)(((ii) >> 8) & 0xFF);
-            myColor.G = (byte)((ii) & 0xFF);
+            myColor.B = (byte)(((colorValue) >> 16) & 0xFF);
+            myColor.R = (byte)(((colorValue) >> 8) & 0xFF);
+            myColor.G = (byte)((colorValue) & 0xFF);
             gridColor.Background = new SolidColorBrush(myColor);
         }
     }

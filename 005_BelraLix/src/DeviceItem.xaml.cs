@@ -134,12 +134,12 @@ namespace BelraLix
                 StackPanel sp = new StackPanel();
                 sp.Orientation = System.Windows.Controls.Orientation.Horizontal;
 
-                TextBlock txt = new TextBlock() { Text = App.Resource("DeviceItem_Close"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center };
-                TextBlock txt2 = new TextBlock() { Text = App.Resource("DeviceItem_Open"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center };
+                TextBlock closeText = new TextBlock() { Text = App.Resource("DeviceItem_Close"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center };
+                TextBlock openText = new TextBlock() { Text = App.Resource("DeviceItem_Open"), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center };
 
-                sp.Children.Add(txt);
+                sp.Children.Add(closeText);
                 sp.Children.Add(slider);
-                sp.Children.Add(txt2);
+                sp.Children.Add(openText);
                 wpCommand.Children.Add(sp);
 
             }
@@ -294,15 +294,15 @@ namespace BelraLix
                         // The expected broadcast looks like "*STATE*5:255;7:0#". Removing the
                         // markers leaves "5:255;7:0", which splits into the pairs 5→"255" and
                         // 7→"0".
-                        string sss = e.ReceivedMessage.Replace("*STATE*", "").Replace("#", "");
-                        if (string.IsNullOrEmpty(sss))
+                        string pairs = e.ReceivedMessage.Replace("*STATE*", "").Replace("#", "");
+                        if (string.IsNullOrEmpty(pairs))
                         {
                             return;
                         }
 
                         // RemoveEmptyEntries drops a trailing ';' or a doubled ';', so they do not
                         // produce blank items.
-                        string[] itemarr = sss.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] itemarr = pairs.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string item in itemarr)
                         {
                             try
@@ -310,11 +310,11 @@ namespace BelraLix
                                 // An item without exactly one ':' is skipped. A non-numeric ID
                                 // throws inside the try, and the catch swallows it, so one bad
                                 // pair does not stop the remaining pairs.
-                                var item2 = item.Split(':');
-                                if (item2.Count() == 2)
+                                var parts = item.Split(':');
+                                if (parts.Count() == 2)
                                 {
-                                    int deviceid = int.Parse(item2[0]);
-                                    string cmdvalue = item2[1];
+                                    int deviceid = int.Parse(parts[0]);
+                                    string cmdvalue = parts[1];
                                     if (deviceid == this.DeviceEntity.ID)
                                     {
 
@@ -423,10 +423,10 @@ namespace BelraLix
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // A null or unparsable State converts to 0, which puts the slider at its minimum.
-            int o=0;
+            int result=0;
             if(value!=null)
-            int.TryParse(value.ToString(),out o );          
-            return  o;
+            int.TryParse(value.ToString(),out result );          
+            return  result;
         }
 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)

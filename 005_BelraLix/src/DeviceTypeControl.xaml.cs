@@ -92,17 +92,17 @@ namespace BelraLix
                         break;
                     case "menuAddDev":
                         {
-                            DeviceTypeEntity ss = new DeviceTypeEntity();
-                            ss.DeviceGRPID = this.CurDeviceTypeId;
+                            DeviceTypeEntity newType = new DeviceTypeEntity();
+                            newType.DeviceGRPID = this.CurDeviceTypeId;
 
-                            DeviceTypeDetail detail = new DeviceTypeDetail(ss);           
+                            DeviceTypeDetail detail = new DeviceTypeDetail(newType);           
                             if (detail.ShowDialog().Value)
                             {
                                 // A type is inserted only when it has a non-empty name, so saving
                                 // a blank dialog stores nothing.
-                                if (ss.DeviceTypeName != null && ss.DeviceTypeName.Length > 0)
+                                if (newType.DeviceTypeName != null && newType.DeviceTypeName.Length > 0)
                                 {
-                                    DataManager.InsertDeviceTypeEntity(ss);
+                                    DataManager.InsertDeviceTypeEntity(newType);
                                     LoadData(this.CurDeviceTypeId);
                                 }
                             }
@@ -166,15 +166,15 @@ namespace BelraLix
         /// <param name="Direction">移动方向</param>
         public void TranslateMove(MoveDirection Direction)
         {
-            Grid ss = this.Parent as Grid;
-            if (ss == null)
+            Grid parentGrid = this.Parent as Grid;
+            if (parentGrid == null)
             {
                 return;
             }
 
             // A parent with no width yet, for example before layout, would give a zero-length
             // slide, so no animation is started.
-            if (ss.ActualWidth <= 0)
+            if (parentGrid.ActualWidth <= 0)
             {
                 return;
             }
@@ -188,12 +188,12 @@ namespace BelraLix
             {
                 // Sliding left starts one parent width to the right, e.g. 600 to 0 for a 600-pixel
                 // grid; the other direction starts at -600.
-                doubleAnimationX.From = ss.ActualWidth;
+                doubleAnimationX.From = parentGrid.ActualWidth;
                 doubleAnimationX.To = 0;
             }
             else
             {
-                doubleAnimationX.From = -ss.ActualWidth;
+                doubleAnimationX.From = -parentGrid.ActualWidth;
                 doubleAnimationX.To = 0;
             }
 

@@ -81,12 +81,12 @@ namespace BelraLix
             if (_entity.DeviceGRPID > 0)
             {
                 // DeviceGRPID holds the group's ID, as SelectedValuePath and the selection handler do.
-                DeviceTypeGrpEntity de = _ListDeviceTypeGrp.Where(ss => ss.ID == _entity.DeviceGRPID).FirstOrDefault();
-                if (de != null)
+                DeviceTypeGrpEntity grp = _ListDeviceTypeGrp.Where(ss => ss.ID == _entity.DeviceGRPID).FirstOrDefault();
+                if (grp != null)
                 {
                     // Setting SelectedValue raises cbbDeviceTypeParent_SelectionChanged, which
                     // writes the group's ID back to the entity.
-                    cbbDeviceTypeParent.SelectedValue = de.ID;
+                    cbbDeviceTypeParent.SelectedValue = grp.ID;
                 }
             }
             else

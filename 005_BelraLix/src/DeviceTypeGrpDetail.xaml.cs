@@ -120,8 +120,8 @@ namespace BelraLix
                     entity.CommandTypeValue = DataManager.GetCommandValueForIR(deviceEntity.CommandList.Select(F => F.CommandTypeValue).ToList());
                 }
 
-                CommandDetail dt = new CommandDetail(entity);
-                if (dt.ShowDialog() == true)
+                CommandDetail detail = new CommandDetail(entity);
+                if (detail.ShowDialog() == true)
                 {
                     deviceEntity.CommandList.Add(entity);
                 }
