@@ -14,7 +14,7 @@ namespace BelraLix
     /// </summary>
     public partial class DeviceTypeControl : UserControl, ITranslateMove
     {
-        private int CurDeviceTypeId { get; set; }
+        private int CurDeviceGroupId { get; set; }
 
         private TranslateTransform CurRt { get; set; }
 
@@ -33,12 +33,12 @@ namespace BelraLix
         /// <summary>
         /// 获取该设备分组下对应的设备信息
         /// </summary>
-        public void LoadData(int deviceTypeID)
+        public void LoadData(int deviceGroupId)
         {
-            CurDeviceTypeId = deviceTypeID;
+            CurDeviceGroupId = deviceGroupId;
             // The filter fragment starts with "And" and is appended to the data layer's query; the
             // id is an int, so only digits are inserted.
-            string param = string.Format("And DeviceGRPID={0}", CurDeviceTypeId);
+            string param = string.Format("And DeviceGRPID={0}", CurDeviceGroupId);
             tvDevice.ItemsSource = DataManager.GetDeviceTypeEntityList(param, string.Empty);
         }
 
@@ -93,7 +93,7 @@ namespace BelraLix
                     case "menuAddDev":
                         {
                             DeviceTypeEntity newType = new DeviceTypeEntity();
-                            newType.DeviceGRPID = this.CurDeviceTypeId;
+                            newType.DeviceGRPID = this.CurDeviceGroupId;
 
                             DeviceTypeDetail detail = new DeviceTypeDetail(newType);           
                             if (detail.ShowDialog().Value)
@@ -103,7 +103,7 @@ namespace BelraLix
                                 if (newType.DeviceTypeName != null && newType.DeviceTypeName.Length > 0)
                                 {
                                     DataManager.InsertDeviceTypeEntity(newType);
-                                    LoadData(this.CurDeviceTypeId);
+                                    LoadData(this.CurDeviceGroupId);
                                 }
                             }
                         }
@@ -120,7 +120,7 @@ namespace BelraLix
                                 if (detail.ShowDialog().Value)
                                 {
                                     DataManager.UpdateDeviceTypeEntity(selDevice);
-                                    LoadData(this.CurDeviceTypeId);
+                                    LoadData(this.CurDeviceGroupId);
                                 }
                             }
                         }
@@ -137,7 +137,7 @@ namespace BelraLix
                                     // The list is reloaded after deletion so the removed type no
                                     // longer appears.
                                     DataManager.DeleteDeviceTypeEntity(selDevice);
-                                    LoadData(this.CurDeviceTypeId);                                
+                                    LoadData(this.CurDeviceGroupId);                                
                                 }
                             }
                         }
@@ -221,7 +221,7 @@ namespace BelraLix
             if (detail.ShowDialog().Value)
             {
                 DataManager.UpdateDeviceTypeEntity(selDevice);
-                LoadData(this.CurDeviceTypeId);
+                LoadData(this.CurDeviceGroupId);
                 MessageBox.Show(App.Resource("SaveMessage_Common"));
             }
         }
