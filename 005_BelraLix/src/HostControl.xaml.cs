@@ -45,19 +45,19 @@ namespace BelraLix
                         ContextMenu contextMenu = this.Resources["contextMenu"] as ContextMenu;
                         if (contextMenu != null)
                         {
-                            lbTask.ContextMenu = contextMenu;
+                            lbHost.ContextMenu = contextMenu;
                         }
                     }
                     else
                     {
-                        lbTask.ContextMenu = null;
+                        lbHost.ContextMenu = null;
                     }
                 }
             };
 
         }
 
-        private void SceneControl_Loaded(object sender, RoutedEventArgs e)
+        private void HostControl_Loaded(object sender, RoutedEventArgs e)
         {
              if (DesignerProperties.GetIsInDesignMode(this))
             {
@@ -71,12 +71,12 @@ namespace BelraLix
              var hresult = DbHelper.GetScalarObject(strSql);
              if (!hresult.Result) { Logs.LogWrite(hresult.ErrorMessage); MessageBox.Show(hresult.ErrorMessage); }
 
-             int num = 0;
+             int masterCount = 0;
              // A DBNull count is treated as zero, so the master row is inserted.
              if (hresult.ObjectValue != DBNull.Value)
-                 num = Convert.ToInt32(hresult.ObjectValue);
+                 masterCount = Convert.ToInt32(hresult.ObjectValue);
 
-             if (num <= 0)
+             if (masterCount <= 0)
              {
                  strSql = string.Format(" Insert Into Host ( [devID],[communicateType],[proVersion],[IP],[Name] ) Values ( 0,0,'V1','{0}','{1}' ) ", App.ParameterHelper.IntranetIP, "主机");
              }
@@ -95,7 +95,7 @@ namespace BelraLix
             // before "9".
             list = list.OrderBy(p => p.devID).ToList();
             list.ForEach(a => _hostEntityList.Add(a));
-            lbTask.ItemsSource = _hostEntityList;
+            lbHost.ItemsSource = _hostEntityList;
 
             // The edit and delete menu is attached only for administrators. The PropertyChanged
             // handler in the constructor attaches it when an admin logs in later, and removes it
@@ -105,40 +105,40 @@ namespace BelraLix
                 ContextMenu contextMenu = this.Resources["contextMenu"] as ContextMenu;
                 if (contextMenu != null)
                 {
-                    lbTask.ContextMenu = contextMenu;
+                    lbHost.ContextMenu = contextMenu;
                 }
             }
         }
 
-        private void lbScene_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void lbHost_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             ListBox lb = sender as ListBox;
             if (lb.ContextMenu == null)
                 return;
             // Menu items are taken by position: index 0 is edit and index 1 is delete, matching
             // the order in the XAML.
-            MenuItem menuItemAdd = lb.ContextMenu.Items.GetItemAt(0) as MenuItem;
+            MenuItem menuItemEdit = lb.ContextMenu.Items.GetItemAt(0) as MenuItem;
             MenuItem menuItemDel = lb.ContextMenu.Items.GetItemAt(1) as MenuItem;
 
             if (_selectedEntity != null)
             {
-                menuItemAdd.IsEnabled = true;
+                menuItemEdit.IsEnabled = true;
                 menuItemDel.IsEnabled = true;
             }
             else
             {
-                menuItemAdd.IsEnabled = false;
+                menuItemEdit.IsEnabled = false;
                 menuItemDel.IsEnabled = false;
             }
         }
 
-        private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lbHost_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // A cleared selection keeps the previous entity, so the menu can still act on a host
             // that is no longer selected, until that host is deleted.
-            if (lbTask.SelectedItem != null)
+            if (lbHost.SelectedItem != null)
             {  
-                _selectedEntity = lbTask.SelectedItem;
+                _selectedEntity = lbHost.SelectedItem;
             }
         }
 
@@ -310,32 +310,32 @@ namespace BelraLix
         /// </summary>
         void RecvMessage()
         {
-            byte[] mfrom;
+            byte[] datagram;
             IPEndPoint ep = new IPEndPoint(IPAddress.Any, 8000);
             while (true)
             {
                 try
                 {
                     //接收下位机消息，并展示至nogrid
-                    mfrom = client.Receive(ref ep);
-                    string strMessage = Encoding.UTF8.GetString(mfrom);
+                    datagram = client.Receive(ref ep);
+                    string strMessage = Encoding.UTF8.GetString(datagram);
                     Console.WriteLine(strMessage);
                     if (strMessage == null && strMessage.Length <= 0) return;
-                    string [] str =strMessage.Split('*');
+                    string [] fields =strMessage.Split('*');
                     // A reply needs at least 11 '*' fields to be read. Shorter datagrams are
                     // skipped.
-                    if (str.Length < 11) continue;
+                    if (fields.Length < 11) continue;
                     //*HA*1.0*REP*MASTER*000000001708**0*255.255.0.7*8888*CFCA#
                     lock (HostLock)
                     {
-                        if (str[4] == "SLAVE")
+                        if (fields[4] == "SLAVE")
                         {
                             HostEntity entity = new HostEntity();
-                            entity.devID = str[5];
+                            entity.devID = fields[5];
                             entity.communicateType = 0;
                             entity.Name = "";
-                            entity.ProVersion = str[2];
-                            entity.IP = str[6];
+                            entity.ProVersion = fields[2];
+                            entity.IP = fields[6];
                             // The list is read on this pool thread while the UI thread may change
                             // it. The lock only keeps the receive loops apart from each other.
                             HostEntity curHostEntity = _hostEntityList.Where(p => p.devID == entity.devID).FirstOrDefault();
