@@ -141,8 +141,7 @@ namespace BelraLix
 
 
                 string where = string.Format(" And DevID={0}", entity.ID);
-                List<ComcmdEntity> ListComcmd = DataManager.GetComcmdEntityList(where, string.Empty);
-                entity.ListComcmd = ListComcmd;
+                entity.ListComcmd = DataManager.GetComcmdEntityList(where, string.Empty);
                 lvComcmd.ItemsSource = entity.ListComcmd;
             }
             // LoadBaseData runs before DataContext is set, while isInit is still true. Its combo
@@ -198,7 +197,7 @@ namespace BelraLix
 
             // The context menu is not in the window's visual tree. It gets the window as its
             // DataContext here so that {Binding CancelSelectCommand} resolves.
-            this.menu1.DataContext = this;
+            this.cancelSelectMenuItem.DataContext = this;
             GetLockDeviceViewData();
             #endregion
 
@@ -227,8 +226,7 @@ namespace BelraLix
             }
 
             _ListDeviceTypeGrp = DataManager.GetDeviceTypeGrpEntityList(string.Empty, string.Empty);
-            string wheredtc = " And Enabled=1 ";
-            _ListDeviceTypeCfg = DataManager.GetDeviceTypeEntityList(wheredtc, string.Empty);
+            _ListDeviceTypeCfg = DataManager.GetDeviceTypeEntityList(" And Enabled=1 ", string.Empty);
 
             List<DeviceTypeGrpEntity> grpList = _ListDeviceTypeGrp.OrderBy(ss => ss.Index).ToList();
             this.cbbDeviceTypeParent.ItemsSource = grpList;
@@ -285,8 +283,7 @@ namespace BelraLix
             // The type list is filtered by the device's own category. For a new device, or one
             // whose type is not found among enabled types, it uses the first category in Index
             // order. With no categories, deviceGRPID is 0 and the list is normally empty.
-            var tlist = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
-            cbbDeviceType.ItemsSource = tlist;
+            cbbDeviceType.ItemsSource = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
 
             if (_entity.DeviceTypeID > 0)
             {
@@ -314,8 +311,7 @@ namespace BelraLix
                 {
                     // Only the trimmed copy is checked. The stored IrdaModule keeps any
                     // surrounding whitespace.
-                    var b = StringValueIsNum(_entity.IrdaModule.Trim());
-                    if (!b)
+                    if (!StringValueIsNum(_entity.IrdaModule.Trim()))
                     {
                         MessageBox.Show("无法保存数据,因为模组号内容只能为全部数字。");
                         return;
@@ -379,8 +375,7 @@ namespace BelraLix
             {
                 int deviceGRPID = (cbbDeviceTypeParent.SelectedItem as DeviceTypeGrpEntity).ID;
 
-                var alist = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
-                this.cbbDeviceType.ItemsSource = alist;
+                this.cbbDeviceType.ItemsSource = _ListDeviceTypeCfg.Where(ss => ss.DeviceGRPID == deviceGRPID).ToList();
                 this.cbbDeviceType.SelectedIndex = 0;
                 if (deviceGRPID == 5)//摄像头特殊处理
                 {
@@ -448,7 +443,7 @@ namespace BelraLix
                 }
 
                 // The new Index is one more than the current maximum, and 1 for an empty list.
-                int i = mod.CommandList.Count == 0 ? 1 : mod.CommandList.Max(f => f.Index) + 1;
+                int newIndex = mod.CommandList.Count == 0 ? 1 : mod.CommandList.Max(f => f.Index) + 1;
                 CommandEntity com = new CommandEntity();
                 com.DeviceName = cbbDeviceTypeParent.Text;
                 com.DeviceTypeID = mod.DeviceTypeID;
@@ -456,7 +451,7 @@ namespace BelraLix
                 com.CommandDisplayName = "";
                 com.CommandName = "";
                 com.Enabled = true;
-                com.Index = i;
+                com.Index = newIndex;
                 string value = "1";
 
 
@@ -497,7 +492,6 @@ namespace BelraLix
         {
             try
             {
-                var mod = this.DataContext as DeviceEntity;
 
 
                 CommandEntity c = (lvCMD.SelectedItem as CommandEntity);
@@ -991,8 +985,7 @@ namespace BelraLix
                 var curModeIdEntity = this.LockUserModel.ModeIds.Where(p =>p.SceneId == Convert.ToInt32(curModeID));
                 if (curModeIdEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.ModeIds.IndexOf(curModeIdEntity.First());
-                    sceneComboBox.SelectedIndex = tempIndex;
+                    sceneComboBox.SelectedIndex = this.LockUserModel.ModeIds.IndexOf(curModeIdEntity.First());
                 }
             }
 
@@ -1005,8 +998,7 @@ namespace BelraLix
                 var curAutoEntity = this.LockUserModel.AutoDisArms.Where(p => p.AutoDisArmDisplay == curAutoDisArm);
                 if (curAutoEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.AutoDisArms.IndexOf(curAutoEntity.First());
-                    autoDisArmComboBox.SelectedIndex = tempIndex;
+                    autoDisArmComboBox.SelectedIndex = this.LockUserModel.AutoDisArms.IndexOf(curAutoEntity.First());
                 }
             }
 
@@ -1016,8 +1008,7 @@ namespace BelraLix
                 var curEnableEntity = this.LockUserModel.Enables.Where(p => p.EnableDisplay == curEnable);
                 if (curEnableEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.Enables.IndexOf(curEnableEntity.First());
-                    enableComboBox.SelectedIndex = tempIndex;
+                    enableComboBox.SelectedIndex = this.LockUserModel.Enables.IndexOf(curEnableEntity.First());
                 }
             }
 
@@ -1027,8 +1018,7 @@ namespace BelraLix
                 var curPushEntity = this.LockUserModel.PushEvents.Where(p => p.PushEventDisplay == curPushEvent);
                 if (curPushEntity.Count() > 0)
                 {
-                    var tempIndex = this.LockUserModel.PushEvents.IndexOf(curPushEntity.First());
-                    pushEventComboBox.SelectedIndex = tempIndex;
+                    pushEventComboBox.SelectedIndex = this.LockUserModel.PushEvents.IndexOf(curPushEntity.First());
                 }
             }
         }
@@ -1173,10 +1163,10 @@ namespace BelraLix
             var tbl = result.DataTableValue;
             for (int i = 0; i < tbl.Rows.Count; i++)
             {
-                var row = new IrdaLibEntity();
-                row.Id = Convert.ToInt32(tbl.Rows[i][0]);
-                row.Name = tbl.Rows[i][1].ToString();
-                irdaLibs.Add(row);
+                var irdaLib = new IrdaLibEntity();
+                irdaLib.Id = Convert.ToInt32(tbl.Rows[i][0]);
+                irdaLib.Name = tbl.Rows[i][1].ToString();
+                irdaLibs.Add(irdaLib);
             }
             brandsCombo.ItemsSource = irdaLibs;
         }

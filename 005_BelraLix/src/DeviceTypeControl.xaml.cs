@@ -14,7 +14,7 @@ namespace BelraLix
     /// </summary>
     public partial class DeviceTypeControl : UserControl, ITranslateMove
     {
-        private int CurDeviceTypeId { get; set; }
+        private int CurDeviceGroupId { get; set; }
 
         private TranslateTransform CurRt { get; set; }
 
@@ -33,14 +33,13 @@ namespace BelraLix
         /// <summary>
         /// 获取该设备分组下对应的设备信息
         /// </summary>
-        public void LoadData(int deviceTypeID)
+        public void LoadData(int deviceGroupId)
         {
-            CurDeviceTypeId = deviceTypeID;
+            CurDeviceGroupId = deviceGroupId;
             // The filter fragment starts with "And" and is appended to the data layer's query; the
             // id is an int, so only digits are inserted.
-            string param = string.Format("And DeviceGRPID={0}", CurDeviceTypeId);
-            List<DeviceTypeEntity> devices = DataManager.GetDeviceTypeEntityList(param, string.Empty);
-            tvDevice.ItemsSource = devices;
+            string param = string.Format("And DeviceGRPID={0}", CurDeviceGroupId);
+            tvDevice.ItemsSource = DataManager.GetDeviceTypeEntityList(param, string.Empty);
         }
 
         /// <summary>
@@ -93,18 +92,18 @@ namespace BelraLix
                         break;
                     case "menuAddDev":
                         {
-                            DeviceTypeEntity ss = new DeviceTypeEntity();
-                            ss.DeviceGRPID = this.CurDeviceTypeId;
+                            DeviceTypeEntity newType = new DeviceTypeEntity();
+                            newType.DeviceGRPID = this.CurDeviceGroupId;
 
-                            DeviceTypeDetail detail = new DeviceTypeDetail(ss);           
+                            DeviceTypeDetail detail = new DeviceTypeDetail(newType);           
                             if (detail.ShowDialog().Value)
                             {
                                 // A type is inserted only when it has a non-empty name, so saving
                                 // a blank dialog stores nothing.
-                                if (ss.DeviceTypeName != null && ss.DeviceTypeName.Length > 0)
+                                if (newType.DeviceTypeName != null && newType.DeviceTypeName.Length > 0)
                                 {
-                                    DataManager.InsertDeviceTypeEntity(ss);
-                                    LoadData(this.CurDeviceTypeId);
+                                    DataManager.InsertDeviceTypeEntity(newType);
+                                    LoadData(this.CurDeviceGroupId);
                                 }
                             }
                         }
@@ -121,7 +120,7 @@ namespace BelraLix
                                 if (detail.ShowDialog().Value)
                                 {
                                     DataManager.UpdateDeviceTypeEntity(selDevice);
-                                    LoadData(this.CurDeviceTypeId);
+                                    LoadData(this.CurDeviceGroupId);
                                 }
                             }
                         }
@@ -138,7 +137,7 @@ namespace BelraLix
                                     // The list is reloaded after deletion so the removed type no
                                     // longer appears.
                                     DataManager.DeleteDeviceTypeEntity(selDevice);
-                                    LoadData(this.CurDeviceTypeId);                                
+                                    LoadData(this.CurDeviceGroupId);                                
                                 }
                             }
                         }
@@ -167,15 +166,15 @@ namespace BelraLix
         /// <param name="Direction">移动方向</param>
         public void TranslateMove(MoveDirection Direction)
         {
-            Grid ss = this.Parent as Grid;
-            if (ss == null)
+            Grid parentGrid = this.Parent as Grid;
+            if (parentGrid == null)
             {
                 return;
             }
 
             // A parent with no width yet, for example before layout, would give a zero-length
             // slide, so no animation is started.
-            if (ss.ActualWidth <= 0)
+            if (parentGrid.ActualWidth <= 0)
             {
                 return;
             }
@@ -189,12 +188,12 @@ namespace BelraLix
             {
                 // Sliding left starts one parent width to the right, e.g. 600 to 0 for a 600-pixel
                 // grid; the other direction starts at -600.
-                doubleAnimationX.From = ss.ActualWidth;
+                doubleAnimationX.From = parentGrid.ActualWidth;
                 doubleAnimationX.To = 0;
             }
             else
             {
-                doubleAnimationX.From = -ss.ActualWidth;
+                doubleAnimationX.From = -parentGrid.ActualWidth;
                 doubleAnimationX.To = 0;
             }
 
@@ -222,7 +221,7 @@ namespace BelraLix
             if (detail.ShowDialog().Value)
             {
                 DataManager.UpdateDeviceTypeEntity(selDevice);
-                LoadData(this.CurDeviceTypeId);
+                LoadData(this.CurDeviceGroupId);
                 MessageBox.Show(App.Resource("SaveMessage_Common"));
             }
         }

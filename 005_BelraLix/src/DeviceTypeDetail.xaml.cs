@@ -60,7 +60,7 @@ namespace BelraLix
         {
             // The type's own commands, the ones NewCommand_Click inserts under its ID; commands that
             // devices own are edited in DeviceDetail.
-            listCommandCfg = DataManager.GetCommandEntityList((string)" And DeviceID=0 And DeviceTypeID=" + this._entity.ID, (string)"");
+            listCommandCfg = DataManager.GetCommandEntityList(" And DeviceID=0 And DeviceTypeID=" + this._entity.ID, "");
             lvCMD.ItemsSource = listCommandCfg;
         }
 
@@ -69,7 +69,6 @@ namespace BelraLix
         /// </summary>
         private void LoadBaseData()
         {
-            string tisql = "";
             // Empty filter and order arguments load every group, which is then sorted by Index for
             // the combo box.
             _ListDeviceTypeGrp = DataManager.GetDeviceTypeGrpEntityList(string.Empty, string.Empty);
@@ -82,12 +81,12 @@ namespace BelraLix
             if (_entity.DeviceGRPID > 0)
             {
                 // DeviceGRPID holds the group's ID, as SelectedValuePath and the selection handler do.
-                DeviceTypeGrpEntity de = _ListDeviceTypeGrp.Where(ss => ss.ID == _entity.DeviceGRPID).FirstOrDefault();
-                if (de != null)
+                DeviceTypeGrpEntity grp = _ListDeviceTypeGrp.Where(ss => ss.ID == _entity.DeviceGRPID).FirstOrDefault();
+                if (grp != null)
                 {
                     // Setting SelectedValue raises cbbDeviceTypeParent_SelectionChanged, which
                     // writes the group's ID back to the entity.
-                    cbbDeviceTypeParent.SelectedValue = de.ID;
+                    cbbDeviceTypeParent.SelectedValue = grp.ID;
                 }
             }
             else
