@@ -152,14 +152,13 @@ namespace BelraLix
                                         " Update Parameters Set ParaValue='{0}' Where ParaName='HostIP' ;",
                                         Helper.IntranetIP.Replace("'", "''"));
 
-                var tempArr = Helper.IntranetIP.Split('.');
-                var gateWayValue = String.Format(@"192.168.{0}.1", tempArr[2]);
+                var gateWayValue = String.Format(@"192.168.{0}.1", Helper.IntranetIP.Split('.')[2]);
 
                 var gateWaySql = String.Format(" Update Parameters Set ParaValue='{0}' Where ParaName='HostDefaultGateway' ;", String.Format(@"192.168.{0}.1", Helper.IntranetIP.Split('.')[2]).Replace("'", "''"));
                 var ftpSql = String.Format(
                                         " Update Parameters Set ParaValue='{0}' Where ParaName='FTP' ",
                                         Helper.IntranetIP.Replace("'", "''"));
-                var lastUserNameSql =
+                var lastPasswordSql =
                                    String.Format(
                                        " Update Parameters Set ParaValue='{0}' Where ParaName='LastPassword' ",
                                        savedPassword.Replace("'", "''"));
@@ -170,7 +169,7 @@ namespace BelraLix
                     updateSql,
                     gateWaySql,
                     ftpSql,
-                    lastUserNameSql
+                    lastPasswordSql
                 });
                 if (!dbResult.BoolValue)
                 {
@@ -383,8 +382,7 @@ namespace BelraLix
                     else
                     {
                         var data = ArrDevice.Where(ss => ss.Value == IMEI).FirstOrDefault();
-                        int d = data.Key;
-                        cbDeviceID.SelectedIndex = d;
+                        cbDeviceID.SelectedIndex = data.Key;
                     }
                 }
             };

@@ -67,7 +67,6 @@ namespace BelraLix
         /// <param name="e">e</param>
         void btnLogin_Click(object sender, RoutedEventArgs e)
         {
-            UserEntity u;
             ParameterHelper helper = this.DataContext as ParameterHelper;
             if (tbUserName.Text.Equals(
                 ConfigurationManager.AppSettings["Login2UserName"], StringComparison.OrdinalIgnoreCase))
@@ -75,13 +74,12 @@ namespace BelraLix
                 if (pbPassword.Password.Equals(
                     ConfigurationManager.AppSettings["Login2Password"], StringComparison.Ordinal))
                 {
-                    u = new UserEntity()
+                    helper.CurrentUser = new UserEntity()
                     {
                          IsAdmin = true,
                           UserName = tbUserName.Text,
                            Password = pbPassword.Password
                     };
-                    helper.CurrentUser = u;
 
                     if (MessageBoxResult.OK ==
                         MessageBox.Show(App.Resource("login2_Welcome"),
@@ -105,7 +103,7 @@ namespace BelraLix
                 
                 
                 string cmd = CommandHelper.CheckPassword(
-                   tbUserName.Text.ToString(), pbPassword.Password.ToString());
+                   tbUserName.Text, pbPassword.Password);
 
                 SocketAsyncEventArgs args = new SocketAsyncEventArgs();
  
@@ -127,20 +125,18 @@ namespace BelraLix
                     }
                     else
                     {
-                        string msg = args.Data.ToString();
-                        string result = CommandHelper2.ReceiptMessageConverter(msg);
+                        string result = CommandHelper2.ReceiptMessageConverter(args.Data.ToString());
 
                         if (result.Equals(App.Resource("MessageDic7"),StringComparison.OrdinalIgnoreCase))
                         {
                             this.Dispatcher.Invoke(new ThreadStart(() =>
                                 {
-                                    UserEntity u1 = new UserEntity()
+                                    helper.CurrentUser = new UserEntity()
                                         {
                                             IsAdmin = true,
                                             UserName = this.tbUserName.Text,
                                             Password = this.pbPassword.Password
                                         };
-                                    helper.CurrentUser = u1;
                                     if (cbIsSavePassword.IsChecked != null && (bool)cbIsSavePassword.IsChecked)
                                     {
                                         helper.ChangeParameterValue(ParameterHelper.Parameters.LastPassword, pbPassword.Password);
@@ -152,8 +148,7 @@ namespace BelraLix
                                     helper.UseChange(1);
                                     helper.UseChange(2);
                                     helper.UseChange(6);
-                                    MainWindow main = new MainWindow();
-                                    main.Show();
+                                    new MainWindow().Show();
                                     this.Close();
                                     logining.Close();
                                 }));
@@ -163,13 +158,12 @@ namespace BelraLix
                         {
                             this.Dispatcher.Invoke(new ThreadStart(() =>
                                 {
-                                    UserEntity u1 = new UserEntity()
+                                    helper.CurrentUser = new UserEntity()
                                         {
                                             IsAdmin = false,
                                             UserName = this.tbUserName.Text,
                                             Password = this.pbPassword.Password
                                         };
-                                    helper.CurrentUser = u1;
                                     if (cbIsSavePassword.IsChecked != null && (bool)cbIsSavePassword.IsChecked)
                                     {
                                         helper.ChangeParameterValue(ParameterHelper.Parameters.LastPassword, pbPassword.Password);
@@ -181,8 +175,7 @@ namespace BelraLix
                                     helper.UseChange(1);
                                     helper.UseChange(2);
                                     helper.UseChange(6);
-                                    MainWindow main = new MainWindow();
-                                    main.Show();
+                                    new MainWindow().Show();
                                     this.Close();
                                     logining.Close();
                                 }));
