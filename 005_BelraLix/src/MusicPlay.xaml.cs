@@ -172,15 +172,15 @@ namespace BelraLix
                             // IDs count only the names that pass CheckMusicFileName, starting at
                             // 1, so they stay contiguous after lines are skipped.
                             var key = 1;
-                            foreach (string d in list)
+                            foreach (string line in list)
                             {
-                                if (string.IsNullOrEmpty(d)) continue;
+                                if (string.IsNullOrEmpty(line)) continue;
 
-                                if (CheckMusicFileName(d))
+                                if (CheckMusicFileName(line))
                                 {
                                     MusicEntity musicEntity = new MusicEntity();
                                     musicEntity.ID = key;
-                                    musicEntity.Name = d;
+                                    musicEntity.Name = line;
                                     mlist.Add(musicEntity);
                                     key++;
                                 }
@@ -214,7 +214,7 @@ namespace BelraLix
             // The loading overlay stays visible until wc_OpenReadCompleted or the catch below hides
             // it.
             gridLoading.Visibility = Visibility.Visible;
-            Thread thread = new Thread(new ThreadStart(ComputeTaxThread))
+            Thread thread = new Thread(new ThreadStart(GetMusicFileThread))
             {
 
                 IsBackground = true//开线程
@@ -224,7 +224,7 @@ namespace BelraLix
         /// <summary>
         /// 获取音乐
         /// </summary>
-        private void ComputeTaxThread()
+        private void GetMusicFileThread()
         {
             ParameterHelper paramerterHelper = null;
             paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
@@ -288,13 +288,13 @@ namespace BelraLix
                 string[] receiveArr = receive.Split(',');
                 List<MusicEntity> list = new List<MusicEntity>();
                 var key = 1;
-                foreach (string d in receiveArr)
+                foreach (string piece in receiveArr)
                 {
-                    if (string.IsNullOrEmpty(d)) continue;
+                    if (string.IsNullOrEmpty(piece)) continue;
                     // Each comma-separated piece is cleaned by removing the "name" key, quotes and
                     // braces, so {"name":"a.mp3"} becomes a.mp3. A song name that contains a comma
                     // is split into two entries.
-                    receive = d.Replace("\"name\":", "").Replace("\"", "").Replace("{", "").Replace("}", "");
+                    receive = piece.Replace("\"name\":", "").Replace("\"", "").Replace("{", "").Replace("}", "");
                     if (CheckMusicFileName(receive))
                     {
                         MusicEntity musicEntity = new MusicEntity();
@@ -340,12 +340,12 @@ namespace BelraLix
             var files = string.Join("\n", fileLis);
             // The list is stored as music.txt in the application base folder, one name per line,
             // in UTF-8, in ID order.
-            string pathdir = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "music.txt";
-            if (File.Exists(pathdir))
+            string filePath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "music.txt";
+            if (File.Exists(filePath))
             {
-                File.Delete(pathdir);
+                File.Delete(filePath);
             }
-            using (StreamWriter streamWriter = new StreamWriter(pathdir, false, UTF8Encoding.UTF8))
+            using (StreamWriter streamWriter = new StreamWriter(filePath, false, UTF8Encoding.UTF8))
             {
 
                 streamWriter.Write(files);
