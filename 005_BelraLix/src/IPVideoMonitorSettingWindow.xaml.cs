@@ -20,10 +20,9 @@ namespace BelraLix
         public IPVideoMonitorSettingWindow()
         {
             InitializeComponent();
-            IPVideoMonitorSettingClass ipppr = new IPVideoMonitorSettingClass();
             // Rows are sorted by INDEX only at load. Rows added later are appended at the end.
-            var t = ipppr.QueryData().OrderBy(ss => ss.INDEX).ToList();
-            foreach (var item in t)
+            var rows = new IPVideoMonitorSettingClass().QueryData().OrderBy(ss => ss.INDEX).ToList();
+            foreach (var item in rows)
             {
                 _listData.Add(item);
             }
@@ -36,8 +35,7 @@ namespace BelraLix
             // not attempted.
             foreach (var item in _listData)
             {
-                var bb = item.SaveRow();
-                if (!bb)
+                if (!item.SaveRow())
                 {
                     MessageBox.Show(item.ErrorMessage);
                     return;
@@ -53,20 +51,20 @@ namespace BelraLix
 
         private void btnDel_Click(object sender, RoutedEventArgs e)
         {
-            IPVideoMonitorSettingClass ipp = dgIPVideoMonitor.SelectedItem as IPVideoMonitorSettingClass;
-            if (ipp != null)
+            IPVideoMonitorSettingClass row = dgIPVideoMonitor.SelectedItem as IPVideoMonitorSettingClass;
+            if (row != null)
             {
                 if (MessageBox.Show(App.Resource("MSG_Delete"), "", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
                     // A row leaves the grid only after DeleteRow succeeds; on failure it stays and
                     // the error is shown.
-                    if (ipp.DeleteRow())
+                    if (row.DeleteRow())
                     {
-                        _listData.Remove(ipp);
+                        _listData.Remove(row);
                     }
                     else
                     {
-                        MessageBox.Show(ipp.ErrorMessage);
+                        MessageBox.Show(row.ErrorMessage);
                     }
                 }
             }
@@ -76,18 +74,18 @@ namespace BelraLix
         {
             // This acts on the grid's selected row and requires that row to have an IP before the
             // TV window opens.
-            var menu = dgIPVideoMonitor.SelectedItem as IPVideoMonitorSettingClass;
-            if (menu == null)
+            var row = dgIPVideoMonitor.SelectedItem as IPVideoMonitorSettingClass;
+            if (row == null)
             {
                 return;
             }
-            if (string.IsNullOrEmpty(menu.IP))
+            if (string.IsNullOrEmpty(row.IP))
             {
                 MessageBox.Show(App.Resource("IPVideo_IP"));
                 return;
             }
-            string ip = menu.IP;
-            string port = menu.PORT.ToString();
+            string ip = row.IP;
+            string port = row.PORT.ToString();
             var tv = new TV(ip, port);
             tv.Owner = this;
             tv.ShowDialog();

@@ -26,8 +26,7 @@ namespace BelraLix
             set
             {
                 _notifyIconPath = value;
-                var isExit = File.Exists(_notifyIconPath);
-                if (isExit)
+                if (File.Exists(_notifyIconPath))
                 {
                     CurrentNotifyIcon.Icon = new System.Drawing.Icon(_notifyIconPath);
                 }
@@ -257,13 +256,11 @@ namespace BelraLix
         {
             // Main window plus at least one more means a dialog is open. Toggling is then ignored
             // so the main window is not hidden behind it.
-            var windowsCount = System.Windows.Application.Current.Windows.Count;
-            if (windowsCount >= 2)
+            if (System.Windows.Application.Current.Windows.Count >= 2)
                 return;
 
             // Hidden counts as not visible and becomes Visible. Only Visible toggles to Collapsed.
-            var visibil = App.CurrentMainWindow.Visibility;
-            if (visibil == Visibility.Visible)
+            if (App.CurrentMainWindow.Visibility == Visibility.Visible)
             {
                 App.CurrentMainWindow.Visibility = Visibility.Collapsed;
             }

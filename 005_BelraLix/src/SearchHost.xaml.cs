@@ -91,13 +91,13 @@ namespace BelraLix
             // is searched.
             IPEndPoint host = App.GetBroadcastIp(8000);
             if (host == null) return;
-            string localIp = host.Address.ToString();
-            client.Send(new byte[0],0,new IPEndPoint(IPAddress.Parse(localIp),8000));
+            string broadcastIp = host.Address.ToString();
+            client.Send(new byte[0],0,new IPEndPoint(IPAddress.Parse(broadcastIp),8000));
             //发送广播消息开始接收。
             ThreadPool.QueueUserWorkItem((o)=>{
                 RecvMessage();
             });
-            sendBroadcast(localIp);
+            sendBroadcast(broadcastIp);
         }
 
         /// <summary>
@@ -170,8 +170,7 @@ namespace BelraLix
                                     {
                                         Commons.addMaster(strData);
                                         //重新赋值源
-                                        List<MasterEntity> list = new List<MasterEntity>();
-                                        lvHost.ItemsSource = list;
+                                        lvHost.ItemsSource = new List<MasterEntity>();
                                         lvHost.ItemsSource = Commons.listMaster;
                                     }));
                             }
