@@ -93,11 +93,11 @@ namespace BelraLix
             // The menu items are fetched by position because the named elements live inside a
             // resource; indexes 0, 2 and 3 skip the Separator at 1, so reordering the XAML menu
             // breaks these casts.
-            var s = (ListBox) sender;
-            if (s.ContextMenu == null) return;
-            var menuAdd = (MenuItem) s.ContextMenu.Items.GetItemAt(0);
-            var menuDel = (MenuItem) s.ContextMenu.Items.GetItemAt(2);
-            var menuEdit = (MenuItem) s.ContextMenu.Items.GetItemAt(3);
+            var listBox = (ListBox) sender;
+            if (listBox.ContextMenu == null) return;
+            var menuAdd = (MenuItem) listBox.ContextMenu.Items.GetItemAt(0);
+            var menuDel = (MenuItem) listBox.ContextMenu.Items.GetItemAt(2);
+            var menuEdit = (MenuItem) listBox.ContextMenu.Items.GetItemAt(3);
 
             // Delete and Edit are enabled only once a scene has been selected; Add stays enabled
             // regardless.
@@ -311,8 +311,7 @@ namespace BelraLix
                 args.Completed += e1 =>
                 {
                     if (args.Data == null) return;
-                    String reMsg = args.Data.ToString();
-                    Console.WriteLine("reMessage:" + reMsg);
+                    Console.WriteLine("reMessage:" + args.Data.ToString());
                 };
                 // Receiving is started before sending so that the device's reply can be picked up.
                 co.StartRevice();
@@ -338,8 +337,7 @@ namespace BelraLix
                 args.Completed += e1 =>
                 {
                     if (args.Data == null) return;
-                    String reMsg = args.Data.ToString();
-                    Console.WriteLine("reMessage:" + reMsg);
+                    Console.WriteLine("reMessage:" + args.Data.ToString());
                 };
                 co.StartRevice();
                 co.SendAsync(command, args);

@@ -560,9 +560,9 @@ namespace BelraLix
             {
                 if (args.Error != null)
                     return;
-                String s = args.Data.ToString();
-                if (s == "*EVLEBEX*OK#")
-                    MessageBox.Show(Application.Current.TryFindResource("Link").ToString() + string.Format("{0}", Commun.CommandHelper2.ReceiptMessageConverter(s)));
+                String reply = args.Data.ToString();
+                if (reply == "*EVLEBEX*OK#")
+                    MessageBox.Show(Application.Current.TryFindResource("Link").ToString() + string.Format("{0}", Commun.CommandHelper2.ReceiptMessageConverter(reply)));
             };
 
             commonHelper.SendAsync(command, args);
@@ -616,15 +616,15 @@ namespace BelraLix
         private void cbbDevice_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             cbbCommand.SelectedIndex = 0;
-            int _DeviceTypeID = 0;
+            int deviceTypeId = 0;
             if (cbbDevice.SelectedItem == null) return;
             DeviceEntity dev = cbbDevice.SelectedItem as DeviceEntity;
 
             //获取音乐文件
             LoadMusicFiles(dev.ID);
 
-            _DeviceTypeID = (cbbDevice.SelectedItem as DeviceEntity).DeviceTypeID;
-            switch (_DeviceTypeID)
+            deviceTypeId = (cbbDevice.SelectedItem as DeviceEntity).DeviceTypeID;
+            switch (deviceTypeId)
             {
                 case 13://灯光
                 case 14://线控器
@@ -651,7 +651,7 @@ namespace BelraLix
                         // but it does refill DeviceList from a new query.
                         if ((cbbDevice.SelectedItem as DeviceEntity).CommandList.Count == 0)
                         {
-                            List<CommandEntity> commandList = DataManager.GetCommandEntityList(" And DeviceTypeID=" + _DeviceTypeID + " And DeviceID=0", "");
+                            List<CommandEntity> commandList = DataManager.GetCommandEntityList(" And DeviceTypeID=" + deviceTypeId + " And DeviceID=0", "");
                             if (commandList != null)
                             {
                                 for (int i = 0; i < commandList.Count; i++)
@@ -787,19 +787,17 @@ namespace BelraLix
 
         private void imgColorPicker_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Color c = imgColorPicker.SelectedColor;
-            _SelectedColor = c;
+            _SelectedColor = imgColorPicker.SelectedColor;
             ShowColor(_SelectedColor);
         }
 
         private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Border b = sender as Border;
-            if (b == null) return;
+            Border swatch = sender as Border;
+            if (swatch == null) return;
             // Reads the swatch color back from the brush's string form, such as #FFFF0000, so each
             // Border needs a solid color Background.
-            Color c = (Color)ColorConverter.ConvertFromString(b.Background.ToString());
-            _SelectedColor = c;
+            _SelectedColor = (Color)ColorConverter.ConvertFromString(swatch.Background.ToString());
             ShowColor(_SelectedColor);
         }
 
@@ -811,18 +809,18 @@ namespace BelraLix
             // 0-7, each channel scaled by the opacity percentage using integer division before it is
             // shifted, so no fraction spills into the next byte. For pure red at opacity 100:
             // 0*65536 + 255*256 + 0 = 65280.
-            int Int32Value = (color.B * opacity / 100 * (int)Math.Pow(2, 16)) + (color.R * opacity / 100 * (int)Math.Pow(2, 8)) + (color.G * opacity / 100 * (int)Math.Pow(2, 0));
+            int packedColor = (color.B * opacity / 100 * (int)Math.Pow(2, 16)) + (color.R * opacity / 100 * (int)Math.Pow(2, 8)) + (color.G * opacity / 100 * (int)Math.Pow(2, 0));
             // btnAddCmd_Click reads this Tag as the CMDValue for device type 15, so the tag must
             // stay a boxed int.
-            gridColor.Tag = Int32Value;
+            gridColor.Tag = packedColor;
             Color c;
             c = new Color();
             c.A = 255;
             // Unpacks with the same byte layout used above, so the preview swatch shows the value
             // that will be stored. 65280 gives B=0, R=255, G=0.
-            c.B = (byte)((Int32Value >> 16) & 0xFF);
-            c.R = (byte)((Int32Value >> 8) & 0xFF);
-            c.G = (byte)((Int32Value >> 0) & 0xFF);
+            c.B = (byte)((packedColor >> 16) & 0xFF);
+            c.R = (byte)((packedColor >> 8) & 0xFF);
+            c.G = (byte)((packedColor >> 0) & 0xFF);
             gridColor.Background = new SolidColorBrush(c);
         }
     }
