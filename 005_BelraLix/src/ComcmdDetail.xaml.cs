@@ -147,7 +147,7 @@ namespace BelraLix
 
                     // This is the command's ID from SelectedValuePath, stored as CommandTypeID
                     // below.
-                    var comCmdID = (int)cbbCommandCfg.SelectedValue;
+                    var commandID = (int)cbbCommandCfg.SelectedValue;
                     // int.Parse throws on non-numeric or empty text. The empty catch below
                     // swallows that, and no row is added.
                     var index = int.Parse(tbComCmdDetailIndex.Text);
@@ -157,7 +157,7 @@ namespace BelraLix
                     var entity = new ComcmdDetailEntity();
 
                     entity.ComCmdID = _entity.ID;
-                    entity.CommandTypeID = comCmdID;
+                    entity.CommandTypeID = commandID;
                     entity.Index = index;
                     entity.Delay = delay;
 

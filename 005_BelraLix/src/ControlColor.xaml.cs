@@ -80,13 +80,13 @@ namespace BelraLix
             // Packs B into bits 16–23, R into 8–15 and G into 0–7, each channel scaled by the slider
             // (0–100) before it is shifted, so no fraction spills into the next byte. Pure red at
             // 100 gives 255*256 = 65280.
-            var red = this._SelectedColor.B * opacity / 100 * (int)Math.Pow(2, 16) + this._SelectedColor.R *
+            var colorValue = this._SelectedColor.B * opacity / 100 * (int)Math.Pow(2, 16) + this._SelectedColor.R *
                       opacity / 100 * (int)Math.Pow(2, 8) + this._SelectedColor.G * opacity / 100 * (int)Math.Pow(2, 0);
 
             // Needs a ParameterHelper registered under this key in the application resources.
             var paramerterHelper = System.Windows.Application.Current.Resources["paramerterHelper"] as ParameterHelper;
 
-            string sendMessage = CommandHelper.deviceCommand(1, paramerterHelper.IMEI, this._deviceEntity.AreaID, this._deviceEntity.DeviceTypeID, this._deviceEntity.ID, red);
+            string sendMessage = CommandHelper.deviceCommand(1, paramerterHelper.IMEI, this._deviceEntity.AreaID, this._deviceEntity.DeviceTypeID, this._deviceEntity.ID, colorValue);
 
             var common = CommonHelper.Create();
             var args = new SocketAsyncEventArgs();
@@ -118,9 +118,9 @@ namespace BelraLix
             // rather than the raw pick.
             var color = new Color();
             color.A = 255;
-            color.B = (byte)((red >> 16) & 255);
-            color.R = (byte)((red >> 8) & 255);
-            color.G = (byte)(red & 255);
+            color.B = (byte)((colorValue >> 16) & 255);
+            color.R = (byte)((colorValue >> 8) & 255);
+            color.G = (byte)(colorValue & 255);
 
             gridColor.Background = new SolidColorBrush(color);
         }

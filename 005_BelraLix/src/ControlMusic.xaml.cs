@@ -171,10 +171,10 @@ namespace BelraLix
             this.gridLoading.Visibility = Visibility.Visible;
             // This is a background thread, so a pending load does not keep the process alive after
             // the windows close.
-            Thread thrad = new Thread(ComputeTaxThread) { IsBackground = true };
+            Thread thrad = new Thread(LoadMusicListThread) { IsBackground = true };
             thrad.Start();
         }
-        private void ComputeTaxThread()
+        private void LoadMusicListThread()
         {
             // NetMode 1 selects the intranet address. Any other value selects the outer-network
             // address.

@@ -53,7 +53,7 @@ namespace BelraLix
         /// <summary>
         /// Turns the device off by sending level 0 in the percent argument of the device command.
         /// </summary>
-        private void BtnClose_Click(object sender, RoutedEventArgs e)
+        private void BtnOff_Click(object sender, RoutedEventArgs e)
         {
             double percent = 0;
 
@@ -89,7 +89,7 @@ namespace BelraLix
         /// Turns the device on by sending 0xFF (255) in the same percent argument that Off sets to
         /// 0.
         /// </summary>
-        private void BtnOpen_Click(object sender, RoutedEventArgs e)
+        private void BtnOn_Click(object sender, RoutedEventArgs e)
         {
             double percent = 0xFF;
 

@@ -87,8 +87,8 @@ namespace BelraLix
                 var menuItemAddDev = item.ContextMenu.Items.GetItemAt(1) as MenuItem;
                 var menuItemAddCmd = item.ContextMenu.Items.GetItemAt(2) as MenuItem;
 
-                var menuItemTop = item.ContextMenu.Items.GetItemAt(4) as MenuItem;
-                var menuItemBotton = item.ContextMenu.Items.GetItemAt(5) as MenuItem;
+                var menuItemEdit = item.ContextMenu.Items.GetItemAt(4) as MenuItem;
+                var menuItemDel = item.ContextMenu.Items.GetItemAt(5) as MenuItem;
 
                 // Areas can take sub-areas and devices. Devices can take sibling devices and
                 // commands.
@@ -104,8 +104,8 @@ namespace BelraLix
                     menuItemAddDev.IsEnabled = true;
                     menuItemAddCmd.IsEnabled = true;
                 }
-                menuItemTop.IsEnabled = true;
-                menuItemBotton.IsEnabled = true;
+                menuItemEdit.IsEnabled = true;
+                menuItemDel.IsEnabled = true;
             }
         }
 
@@ -251,7 +251,7 @@ namespace BelraLix
                             var device = this.tvDevice.SelectedItem as DeviceEntity;
                             // The next command index is max + 1, or 1 for an empty list. For
                             // example, indexes 2 and 5 give 6.
-                            var maxIndex = device.CommandList.Count == 0 ? 1 : device.CommandList.Max(f => f.Index) + 1;
+                            var newIndex = device.CommandList.Count == 0 ? 1 : device.CommandList.Max(f => f.Index) + 1;
                             var command = new CommandEntity();
                             command.DeviceName = device.DeviceName;
                             command.DeviceTypeID = device.DeviceTypeID;
@@ -259,7 +259,7 @@ namespace BelraLix
                             command.CommandDisplayName = "";
                             command.CommandName = "";
                             command.Enabled = true;
-                            command.Index = maxIndex;
+                            command.Index = newIndex;
 
                             var windowComman = new CommandDetail(command);
                             if (windowComman.ShowDialog().GetValueOrDefault())

@@ -233,14 +233,14 @@ namespace BelraLix
                     {
                         Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
                          {
-                             var valueDictionary = args.Data.ToString();
+                             var reply = args.Data.ToString();
                              // The built status text is not shown or stored anywhere in this
                              // method.
-                             string sss = App.Resource("Exec") + " " + string.Format("{0}-{1}-{2},{3}.", _deviceEntity.AreaName, _deviceEntity.DeviceName, cmd.CommandDisplayName, CommandHelper2.ReceiptMessageConverter(valueDictionary));
+                             string statusText = App.Resource("Exec") + " " + string.Format("{0}-{1}-{2},{3}.", _deviceEntity.AreaName, _deviceEntity.DeviceName, cmd.CommandDisplayName, CommandHelper2.ReceiptMessageConverter(reply));
                              // State changes only when the converted reply equals the
                              // "MessageDic1" resource, ignoring case; any other reply leaves the
                              // previous state in place.
-                             if (App.Resource("MessageDic1").Equals(CommandHelper2.ReceiptMessageConverter(valueDictionary), StringComparison.OrdinalIgnoreCase))
+                             if (App.Resource("MessageDic1").Equals(CommandHelper2.ReceiptMessageConverter(reply), StringComparison.OrdinalIgnoreCase))
                              {
                                  //设置房间的当前设备改变 
                                  _deviceEntity.State = cmd.CommandTypeValue;
