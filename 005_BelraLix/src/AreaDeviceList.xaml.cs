@@ -144,9 +144,9 @@ namespace BelraLix
                 // when that test fails.
                 if (listCommand.Count == 2)
                 {
-                    CommandEntity col = listCommand.FirstOrDefault(p => p.CommandTypeValue == "255");
+                    CommandEntity open = listCommand.FirstOrDefault(p => p.CommandTypeValue == "255");
                     CommandEntity close = listCommand.FirstOrDefault(p => p.CommandTypeValue == "0");
-                    if (col != null && close != null)
+                    if (open != null && close != null)
                     {
                         new ControlSwitch(device).ShowDialog();
                         return;
@@ -595,8 +595,8 @@ namespace BelraLix
                 List<string> ListSqlCommand = new List<string>();
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", dev.Index, dev.ID));
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", devobject.Index, devobject.ID));
-                var ts = DbHelper.ExecuteNonQuery(ListSqlCommand);
-                if (!ts.Result)
+                var updateResult = DbHelper.ExecuteNonQuery(ListSqlCommand);
+                if (!updateResult.Result)
                 {
                     MessageBox.Show("更新数据失败.");
                 }
@@ -629,8 +629,8 @@ namespace BelraLix
                 List<string> ListSqlCommand = new List<string>();
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", dev.Index, dev.ID));
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", devobject.Index, devobject.ID));
-                var ts = DbHelper.ExecuteNonQuery(ListSqlCommand);
-                if (!ts.Result)
+                var updateResult = DbHelper.ExecuteNonQuery(ListSqlCommand);
+                if (!updateResult.Result)
                 {
                     MessageBox.Show("更新数据失败.");
                 }

@@ -10,28 +10,28 @@ namespace BelraLix
         {
             if (value is ParameterHelper)
             {
-                int pa = int.Parse(parameter.ToString());
-                ParameterHelper pp = value as ParameterHelper;
-                if (pa == 1)
+                int part = int.Parse(parameter.ToString());
+                ParameterHelper helper = value as ParameterHelper;
+                if (part == 1)
                 {
-                    if (pp.NetMode == 1)
+                    if (helper.NetMode == 1)
                     {
-                        return pp.IntranetIP;
+                        return helper.IntranetIP;
                     }
                     else
                     {
-                        return pp.OuterNetIP;
+                        return helper.OuterNetIP;
                     }
                 }
-                else if (pa == 2)
+                else if (part == 2)
                 {
-                    if (pp.NetMode == 1)
+                    if (helper.NetMode == 1)
                     {
-                        return pp.IntranetPort;
+                        return helper.IntranetPort;
                     }
                     else
                     {
-                        return pp.OuterNetPort;
+                        return helper.OuterNetPort;
                     }
                 }
                 else

@@ -196,7 +196,7 @@ namespace BelraLix
             strCGIPath = "http://" + strCGIPath + ":" + intCGIPort.ToString() + "/cgi-bin/main.cgi?cmd=musicget&devid=" + _deviceEntity.ID;//进入资源库.cgi地址
             try
             {
-                var ul = new Uri(strCGIPath);
+                var uri = new Uri(strCGIPath);
 
                 var wc = new WebClient();
 
@@ -284,7 +284,7 @@ namespace BelraLix
                     }
 
                 };
-                wc.OpenReadAsync(ul);//开启下载列表
+                wc.OpenReadAsync(uri);//开启下载列表
             }
             catch (Exception ex)
             {

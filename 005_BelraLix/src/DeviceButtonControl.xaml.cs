@@ -74,7 +74,7 @@ namespace BelraLix
                     button.BorderThickness = new Thickness(0);
                 }
                 imgBackground.Visibility = background ? Visibility.Visible : Visibility.Collapsed;
-                image1.Visibility = text ? Visibility.Collapsed : Visibility.Visible;
+                imgIcon.Visibility = text ? Visibility.Collapsed : Visibility.Visible;
                 tbText.Visibility = text ? Visibility.Visible : Visibility.Collapsed;
             }
         }

@@ -135,8 +135,8 @@ namespace BelraLix
             // The later assignment wins, so btnCommand4 ends with the no-background image style at
             // 84 by 84.
             btnCommand4.ButtonStyle = ButtonStyle.无背景图片;
-            btnCommand4.image1.Width = 84;
-            btnCommand4.image1.Height = 84;
+            btnCommand4.imgIcon.Width = 84;
+            btnCommand4.imgIcon.Height = 84;
             btnCommand5.ButtonStyle = ButtonStyle.无背景图片;
             btnCommand6.ButtonStyle = ButtonStyle.无背景图片;
             btnCommand7.ButtonStyle = ButtonStyle.无背景图片;

@@ -71,8 +71,8 @@ namespace BelraLix
 
             btnCommand9.ButtonStyle = ButtonStyle.大图片;
             btnCommand9.ButtonStyle = ButtonStyle.无背景图片;
-            btnCommand9.image1.Width = 84;
-            btnCommand9.image1.Height = 84;
+            btnCommand9.imgIcon.Width = 84;
+            btnCommand9.imgIcon.Height = 84;
             btnCommand9.Clicked += new RoutedEventHandler(btnCommand_Clicked);
 
             CommandEntity cmdEntity = _deviceEntity.CommandList.FirstOrDefault(ss => ss.CommandValue != "0");

@@ -38,8 +38,8 @@ namespace BelraLix
             btnCommand8.ButtonStyle = ButtonStyle.图片;
             btnCommand9.ButtonStyle = ButtonStyle.大图片;
             btnCommand9.ButtonStyle = ButtonStyle.无背景图片;
-            btnCommand9.image1.Width = 84;
-            btnCommand9.image1.Height = 84;
+            btnCommand9.imgIcon.Width = 84;
+            btnCommand9.imgIcon.Height = 84;
             btnCommand5.SetBackgroudImage(new System.Windows.Media.Imaging.BitmapImage(new Uri("/Image/bj/a19.png", UriKind.Relative)));
             btnCommand5.ButtonStyle = ButtonStyle.大图片;
             btnCommand1.ButtonStyle = ButtonStyle.无背景图片;
