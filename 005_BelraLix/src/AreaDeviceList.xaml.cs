@@ -239,8 +239,7 @@ namespace BelraLix
                 {
                     string device = states[i].Split(':')[0];
                     string value = states[i].Split(':')[1];
-                    var dev = ListDeviceSource.Where(p => p.ID.ToString() == device);
-                    var de = dev.FirstOrDefault<DeviceEntity>();
+                    var de = ListDeviceSource.Where(p => p.ID.ToString() == device).FirstOrDefault<DeviceEntity>();
                     if (de != null)
                     {
                         int indexDevIco = ListDeviceSource.IndexOf(de);
@@ -252,8 +251,7 @@ namespace BelraLix
                         {
                             if (value == "0")
                             {
-                                string imgico = "close_" + de.ImgIco;
-                                ListDeviceSource[indexDevIco].ImgIco = imgico;
+                                ListDeviceSource[indexDevIco].ImgIco = "close_" + de.ImgIco;
                             }
                         }
                         // Type 32 takes one of three icons: "0" gives d15, "255" gives d17, and
@@ -784,8 +782,7 @@ namespace BelraLix
             ListView listView = sender as ListView;
             foreach (FrameworkElement fw in listView.ContextMenu.Items)
             {
-                bool result = fw is MenuItem;
-                if (!result) continue;
+                if (!(fw is MenuItem)) continue;
                 // Only an admin user gets enabled menu items. With no user logged in, every item
                 // is disabled.
                 if (helper.CurrentUser != null && helper.CurrentUser.IsAdmin)
@@ -921,8 +918,7 @@ namespace BelraLix
             string device = message[0];
             string value = message1[0];
 
-            var dev = ListDeviceSource.Where(p => p.ID.ToString() == device);
-            var de = dev.FirstOrDefault<DeviceEntity>();
+            var de = ListDeviceSource.Where(p => p.ID.ToString() == device).FirstOrDefault<DeviceEntity>();
             if (de == null)
                 return;
             // If the value equals the stored state, nothing is redrawn. For the DeviceSatue types
@@ -937,8 +933,7 @@ namespace BelraLix
             {
                 if (de.State == "255")
                 {
-                    string imgico = "close_" + de.ImgIco;
-                    ListDeviceSource[indexDevIco].ImgIco = imgico;
+                    ListDeviceSource[indexDevIco].ImgIco = "close_" + de.ImgIco;
                     ListDeviceSource[indexDevIco].State = "0";
                 }
                 else

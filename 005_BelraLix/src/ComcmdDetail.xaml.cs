@@ -62,8 +62,7 @@ namespace BelraLix
             {
                 // The filter is a condition fragment starting with "And", added to the query's
                 // where clause with the entity ID.
-                var listdetail = DataManager.GetComcmdDetailEntityList(" And ComCmdID=" + _entity.ID, string.Empty);
-                _entity.ListComcmdDetail = listdetail;
+                _entity.ListComcmdDetail = DataManager.GetComcmdDetailEntityList(" And ComCmdID=" + _entity.ID, string.Empty);
             }
 
 

@@ -61,16 +61,14 @@ namespace BelraLix
 
             // Depends on the swatch brushes printing as "#AARRGGBB", which ColorConverter parses
             // back.
-            var color = (Color)ColorConverter.ConvertFromString(item.Background.ToString());
-            this._SelectedColor = color;
+            this._SelectedColor = (Color)ColorConverter.ConvertFromString(item.Background.ToString());
 
             ShowColor();
         }
 
         private void imgColorPicker_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var selectedColor = this.imgColorPicker.SelectedColor;
-            this._SelectedColor = selectedColor;
+            this._SelectedColor = this.imgColorPicker.SelectedColor;
             ShowColor();
         }
 
@@ -94,10 +92,9 @@ namespace BelraLix
                 {
                     if (args.Error == null)
                     {
-                        var dispatcher = this.Dispatcher;
                         // Reply handling is posted to this window's Dispatcher so it runs on the
                         // UI thread.
-                        dispatcher.BeginInvoke(new ThreadStart(() =>
+                        this.Dispatcher.BeginInvoke(new ThreadStart(() =>
                             {
                                 var receiveString = args.Data.ToString();
                                 if (App.Resource("MessageDic1").Equals(CommandHelper2.ReceiptMessageConverter(receiveString), StringComparison.OrdinalIgnoreCase))

@@ -27,8 +27,7 @@ namespace BelraLix
         {
             _deviceEntity = deviceEntity;
             this.tbTitle.Content = _deviceEntity.DeviceName;
-            List<CommandEntity> allData = DataManager.GetCommandEntityList(" and DeviceTypeID=" + _deviceEntity.DeviceTypeID + " and DeviceID=" + _deviceEntity.ID, "");
-            this.dgCommand.ItemsSource = allData;
+            this.dgCommand.ItemsSource = DataManager.GetCommandEntityList(" and DeviceTypeID=" + _deviceEntity.DeviceTypeID + " and DeviceID=" + _deviceEntity.ID, "");
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -171,8 +171,7 @@ namespace BelraLix
             this.gridLoading.Visibility = Visibility.Visible;
             // This is a background thread, so a pending load does not keep the process alive after
             // the windows close.
-            Thread thrad = new Thread(LoadMusicListThread) { IsBackground = true };
-            thrad.Start();
+            new Thread(LoadMusicListThread) { IsBackground = true }.Start();
         }
         private void LoadMusicListThread()
         {
@@ -319,8 +318,7 @@ namespace BelraLix
         private bool CheckMusicFileName(String fileName)
         {
             var reg = new Regex(@"^.+\.(mp4|mp3|mva)$");
-            var returnValue = reg.Match(fileName.ToLower());
-            return returnValue.Success;
+            return reg.Match(fileName.ToLower()).Success;
         }
 
         #endregion

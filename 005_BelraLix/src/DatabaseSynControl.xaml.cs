@@ -366,8 +366,7 @@ namespace BelraLix
                 stream.Close();
                 fileStream.Close();
                 ftpWebResponse.Close();
-                var successMessage = "下载数据成功";
-                ShowSuccessMessage(successMessage);
+                ShowSuccessMessage("下载数据成功");
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                  MessageBox.Show("下载数据成功，需要客户端系统.");
@@ -422,8 +421,7 @@ namespace BelraLix
                 string newFilePath = string.Format("{0}\\{1}", folderFilePath, this._dataFileName);
                 File.Copy(oldFilePath, newFilePath, true);
                 //文件已经创建完毕，提示消息
-                var successMessage = "备份本地数据成功";
-                ShowSuccessMessage(successMessage);
+                ShowSuccessMessage("备份本地数据成功");
                 Thread.Sleep(100);
             }
             catch (Exception ex)
@@ -481,8 +479,7 @@ namespace BelraLix
                     contentLength = serviceStream.Read(buffer, 0, bufferSize);
                 }
                 //文件已经创建完毕，提示消息
-                var successMessage = "备份服务器数据成功";
-                ShowSuccessMessage(successMessage);
+                ShowSuccessMessage("备份服务器数据成功");
                 Thread.Sleep(100);
                 serviceStream.Close();
                 localFileStream.Close();

@@ -147,8 +147,7 @@ namespace BelraLix
             {
                 return 1;
             }
-            var maxIndex = areaCol.Select(area => area.Index).Max();
-            return maxIndex + 1;
+            return areaCol.Select(area => area.Index).Max() + 1;
         }
 
         /// <summary>
