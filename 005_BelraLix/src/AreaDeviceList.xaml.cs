@@ -144,9 +144,9 @@ namespace BelraLix
                 // when that test fails.
                 if (listCommand.Count == 2)
                 {
-                    CommandEntity col = listCommand.FirstOrDefault(p => p.CommandTypeValue == "255");
+                    CommandEntity open = listCommand.FirstOrDefault(p => p.CommandTypeValue == "255");
                     CommandEntity close = listCommand.FirstOrDefault(p => p.CommandTypeValue == "0");
-                    if (col != null && close != null)
+                    if (open != null && close != null)
                     {
                         new ControlSwitch(device).ShowDialog();
                         return;
@@ -239,8 +239,7 @@ namespace BelraLix
                 {
                     string device = states[i].Split(':')[0];
                     string value = states[i].Split(':')[1];
-                    var dev = ListDeviceSource.Where(p => p.ID.ToString() == device);
-                    var de = dev.FirstOrDefault<DeviceEntity>();
+                    var de = ListDeviceSource.Where(p => p.ID.ToString() == device).FirstOrDefault<DeviceEntity>();
                     if (de != null)
                     {
                         int indexDevIco = ListDeviceSource.IndexOf(de);
@@ -252,8 +251,7 @@ namespace BelraLix
                         {
                             if (value == "0")
                             {
-                                string imgico = "close_" + de.ImgIco;
-                                ListDeviceSource[indexDevIco].ImgIco = imgico;
+                                ListDeviceSource[indexDevIco].ImgIco = "close_" + de.ImgIco;
                             }
                         }
                         // Type 32 takes one of three icons: "0" gives d15, "255" gives d17, and
@@ -595,8 +593,8 @@ namespace BelraLix
                 List<string> ListSqlCommand = new List<string>();
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", dev.Index, dev.ID));
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", devobject.Index, devobject.ID));
-                var ts = DbHelper.ExecuteNonQuery(ListSqlCommand);
-                if (!ts.Result)
+                var updateResult = DbHelper.ExecuteNonQuery(ListSqlCommand);
+                if (!updateResult.Result)
                 {
                     MessageBox.Show("更新数据失败.");
                 }
@@ -629,8 +627,8 @@ namespace BelraLix
                 List<string> ListSqlCommand = new List<string>();
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", dev.Index, dev.ID));
                 ListSqlCommand.Add(string.Format("Update Devices set [Index]={0} where ID={1} ", devobject.Index, devobject.ID));
-                var ts = DbHelper.ExecuteNonQuery(ListSqlCommand);
-                if (!ts.Result)
+                var updateResult = DbHelper.ExecuteNonQuery(ListSqlCommand);
+                if (!updateResult.Result)
                 {
                     MessageBox.Show("更新数据失败.");
                 }
@@ -784,8 +782,7 @@ namespace BelraLix
             ListView listView = sender as ListView;
             foreach (FrameworkElement fw in listView.ContextMenu.Items)
             {
-                bool result = fw is MenuItem;
-                if (!result) continue;
+                if (!(fw is MenuItem)) continue;
                 // Only an admin user gets enabled menu items. With no user logged in, every item
                 // is disabled.
                 if (helper.CurrentUser != null && helper.CurrentUser.IsAdmin)
@@ -921,8 +918,7 @@ namespace BelraLix
             string device = message[0];
             string value = message1[0];
 
-            var dev = ListDeviceSource.Where(p => p.ID.ToString() == device);
-            var de = dev.FirstOrDefault<DeviceEntity>();
+            var de = ListDeviceSource.Where(p => p.ID.ToString() == device).FirstOrDefault<DeviceEntity>();
             if (de == null)
                 return;
             // If the value equals the stored state, nothing is redrawn. For the DeviceSatue types
@@ -937,8 +933,7 @@ namespace BelraLix
             {
                 if (de.State == "255")
                 {
-                    string imgico = "close_" + de.ImgIco;
-                    ListDeviceSource[indexDevIco].ImgIco = imgico;
+                    ListDeviceSource[indexDevIco].ImgIco = "close_" + de.ImgIco;
                     ListDeviceSource[indexDevIco].State = "0";
                 }
                 else

@@ -62,8 +62,7 @@ namespace BelraLix
             {
                 // The filter is a condition fragment starting with "And", added to the query's
                 // where clause with the entity ID.
-                var listdetail = DataManager.GetComcmdDetailEntityList(" And ComCmdID=" + _entity.ID, string.Empty);
-                _entity.ListComcmdDetail = listdetail;
+                _entity.ListComcmdDetail = DataManager.GetComcmdDetailEntityList(" And ComCmdID=" + _entity.ID, string.Empty);
             }
 
 
@@ -147,7 +146,7 @@ namespace BelraLix
 
                     // This is the command's ID from SelectedValuePath, stored as CommandTypeID
                     // below.
-                    var comCmdID = (int)cbbCommandCfg.SelectedValue;
+                    var commandID = (int)cbbCommandCfg.SelectedValue;
                     // int.Parse throws on non-numeric or empty text. The empty catch below
                     // swallows that, and no row is added.
                     var index = int.Parse(tbComCmdDetailIndex.Text);
@@ -157,7 +156,7 @@ namespace BelraLix
                     var entity = new ComcmdDetailEntity();
 
                     entity.ComCmdID = _entity.ID;
-                    entity.CommandTypeID = comCmdID;
+                    entity.CommandTypeID = commandID;
                     entity.Index = index;
                     entity.Delay = delay;
 

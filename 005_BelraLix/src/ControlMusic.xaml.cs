@@ -171,10 +171,9 @@ namespace BelraLix
             this.gridLoading.Visibility = Visibility.Visible;
             // This is a background thread, so a pending load does not keep the process alive after
             // the windows close.
-            Thread thrad = new Thread(ComputeTaxThread) { IsBackground = true };
-            thrad.Start();
+            new Thread(LoadMusicListThread) { IsBackground = true }.Start();
         }
-        private void ComputeTaxThread()
+        private void LoadMusicListThread()
         {
             // NetMode 1 selects the intranet address. Any other value selects the outer-network
             // address.
@@ -196,7 +195,7 @@ namespace BelraLix
             strCGIPath = "http://" + strCGIPath + ":" + intCGIPort.ToString() + "/cgi-bin/main.cgi?cmd=musicget&devid=" + _deviceEntity.ID;//进入资源库.cgi地址
             try
             {
-                var ul = new Uri(strCGIPath);
+                var uri = new Uri(strCGIPath);
 
                 var wc = new WebClient();
 
@@ -284,7 +283,7 @@ namespace BelraLix
                     }
 
                 };
-                wc.OpenReadAsync(ul);//开启下载列表
+                wc.OpenReadAsync(uri);//开启下载列表
             }
             catch (Exception ex)
             {
@@ -319,8 +318,7 @@ namespace BelraLix
         private bool CheckMusicFileName(String fileName)
         {
             var reg = new Regex(@"^.+\.(mp4|mp3|mva)$");
-            var returnValue = reg.Match(fileName.ToLower());
-            return returnValue.Success;
+            return reg.Match(fileName.ToLower()).Success;
         }
 
         #endregion
