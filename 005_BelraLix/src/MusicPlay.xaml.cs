@@ -214,7 +214,7 @@ namespace BelraLix
             // The loading overlay stays visible until wc_OpenReadCompleted or the catch below hides
             // it.
             gridLoading.Visibility = Visibility.Visible;
-            Thread thread = new Thread(new ThreadStart(GetMusicFileThread))
+            Thread thread = new Thread(new ThreadStart(LoadMusicListThread))
             {
 
                 IsBackground = true//开线程
@@ -224,7 +224,7 @@ namespace BelraLix
         /// <summary>
         /// 获取音乐
         /// </summary>
-        private void GetMusicFileThread()
+        private void LoadMusicListThread()
         {
             ParameterHelper paramerterHelper = null;
             paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
