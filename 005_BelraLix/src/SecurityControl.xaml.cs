@@ -288,7 +288,7 @@ namespace BelraLix
         /// current highest Index. Gaps left by deletes are not reused, so indexes 1, 2 and 5 give
         /// 6.
         /// </summary>
-        private int GetNewSceneIndex()
+        private int GetNewDetectorIndex()
         {
             if (_entityList == null || _entityList.Count <= 0)
             {
@@ -306,7 +306,7 @@ namespace BelraLix
             if (sender.Equals(btnAdd))
             {
                 DetectorEntity entity = new DetectorEntity();
-                entity.Index = GetNewSceneIndex();
+                entity.Index = GetNewDetectorIndex();
                 entity.Enabled = true;
                 entity.Name = App.Resource("SecurityControl_Device") + entity.Index;
                 entity.ImgIco = "default";

@@ -56,13 +56,13 @@ namespace BelraLix
                         }
                     }
                 }; 
-            this.Loaded += new RoutedEventHandler(SceneControl_Loaded);
+            this.Loaded += new RoutedEventHandler(TaskControl_Loaded);
             commonHelper.ReceivedEvent += new ReceivedEventHandler(commonHelper_ReceivedEvent);
         }
 
         #region 界面加载事件
 
-        void SceneControl_Loaded(object sender, RoutedEventArgs e)
+        void TaskControl_Loaded(object sender, RoutedEventArgs e)
         {
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
@@ -87,7 +87,7 @@ namespace BelraLix
         #endregion
 
         #region 列表右键菜单的打开操作件
-        private void lbScene_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void lbTask_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             var listbox = sender as ListBox;
             if (listbox.ContextMenu == null)
@@ -120,7 +120,7 @@ namespace BelraLix
 
         #region 列表选择项发生改变
 
-        private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lbTask_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // A cleared selection keeps the previously selected task, so Edit and Delete still act
             // on the last task the user chose, until that task is deleted.
@@ -145,7 +145,7 @@ namespace BelraLix
                         // The new task's Index is one more than the largest Index in the list, so
                         // gaps left by deletions are not reused. Example: indexes 1, 2 and 5 give
                         // 6.
-                        taskEntity.Index = this.GetNewSceneIndex();
+                        taskEntity.Index = this.GetNewTaskIndex();
                         taskEntity.Enabled = true;
                         taskEntity.ImgIco = string.Empty;
                         var windowAdd = new TaskDetail(taskEntity);
@@ -387,7 +387,7 @@ namespace BelraLix
         /// 得到一个新的任务对象的编号 
         /// </summary>
         /// <returns></returns>
-        private int GetNewSceneIndex()
+        private int GetNewTaskIndex()
         {
             // For an empty list the first task is numbered 1.
             if (this.ListTaskEntity == null || this.ListTaskEntity.Count <= 0)

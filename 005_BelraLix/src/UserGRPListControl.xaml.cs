@@ -62,10 +62,10 @@ namespace BelraLix
                     }
                 };
             // Permission checks wait for Loaded, and the designer gets no menu.
-            this.Loaded += new RoutedEventHandler(SceneControl_Loaded);
+            this.Loaded += new RoutedEventHandler(UserGRPListControl_Loaded);
         }
 
-        void SceneControl_Loaded(object sender, RoutedEventArgs e)
+        void UserGRPListControl_Loaded(object sender, RoutedEventArgs e)
         {
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
@@ -118,7 +118,7 @@ namespace BelraLix
             }
         }
 
-        private void lbScene_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void lbUserGRP_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             ListBox sc = sender as ListBox;
             if (sc.ContextMenu == null)
@@ -148,7 +148,7 @@ namespace BelraLix
             }
         }
 
-        private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lbUserGRP_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (lbUserGRP.SelectedItem != null)
             {

@@ -46,21 +46,21 @@ namespace BelraLix
                         var item = this.Resources["contextMenu"];
                         if (item is ContextMenu)
                         {
-                            lbTask.ContextMenu = item as ContextMenu;
+                            lbUser.ContextMenu = item as ContextMenu;
                         }
                     }
                     else
                     {
-                        lbTask.ContextMenu = null;
+                        lbUser.ContextMenu = null;
                     }
                 }
             };
-            this.Loaded += new RoutedEventHandler(SceneControl_Loaded);
+            this.Loaded += new RoutedEventHandler(UserListControl_Loaded);
         }
         /// <summary>
         /// Skipped in the designer, where the current user and the resources are not available.
         /// </summary>
-        void SceneControl_Loaded(object sender, RoutedEventArgs e)
+        void UserListControl_Loaded(object sender, RoutedEventArgs e)
         {
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
@@ -76,7 +76,7 @@ namespace BelraLix
                 var item = this.Resources["contextMenu"];
                 if (item is ContextMenu)
                 {
-                    lbTask.ContextMenu = item as ContextMenu;
+                    lbUser.ContextMenu = item as ContextMenu;
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace BelraLix
 
                     _userEntityList.Add(a);
                 });
-                lbTask.ItemsSource = _userEntityList;
+                lbUser.ItemsSource = _userEntityList;
             }
             catch (Exception exx)
             {
@@ -158,7 +158,7 @@ namespace BelraLix
                                     { }
                                 }
                             }
-                            lbTask.ItemsSource = _userEntityList;
+                            lbUser.ItemsSource = _userEntityList;
                         }));
                     }
                 }
@@ -172,7 +172,7 @@ namespace BelraLix
         #region 右键菜单创建
 
         //编辑菜单的时候.
-        private void lbScene_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void lbUser_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             var item = sender as ListBox;
             if (item.ContextMenu == null)
@@ -209,11 +209,11 @@ namespace BelraLix
         /// Keeps the last non-null selection. Clearing the selection does not reset
         /// _selectedEntity; deleting it from the menu does.
         /// </summary>
-        private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lbUser_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (lbTask.SelectedItem != null)
+            if (lbUser.SelectedItem != null)
             {
-                _selectedEntity = lbTask.SelectedItem;
+                _selectedEntity = lbUser.SelectedItem;
             }
         }
 
