@@ -317,9 +317,9 @@ namespace BelraLix
                     {
                         this.Dispatcher.BeginInvoke(new ThreadStart(() =>
                         {
-                            string ComString = args.Data.ToString();
-                            string Command1 = App.Resource("SetValue") + string.Format("{0},{1}.", commandName, CommandHelper2.ReceiptMessageConverter(ComString));
-                            MessageBox.Show(Command1);
+                            string reply = args.Data.ToString();
+                            string message = App.Resource("SetValue") + string.Format("{0},{1}.", commandName, CommandHelper2.ReceiptMessageConverter(reply));
+                            MessageBox.Show(message);
                         }));
                     }
                     else

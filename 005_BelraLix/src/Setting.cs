@@ -846,9 +846,9 @@ namespace BelraLix
         {
             try
             { 
-                string message1 = CommandHelper.GenerateGetDataVersionString();
-                Commun.SocketAsyncEventArgs saea1 = new SocketAsyncEventArgs();
-                saea1.Completed +=
+                string message = CommandHelper.GenerateGetDataVersionString();
+                Commun.SocketAsyncEventArgs saea = new SocketAsyncEventArgs();
+                saea.Completed +=
                     new SocketAsyncEventArgs.CompletedHander
                         ((e1) =>
                         {
@@ -863,7 +863,7 @@ namespace BelraLix
                                MessageBox.Show(App.Resource("DetectorDetail_OK"));
                             }
                         });
-                CommonHelper.Create().SendAsync(message1, saea1);
+                CommonHelper.Create().SendAsync(message, saea);
 
                 
             }

@@ -30,21 +30,21 @@ namespace BelraLix
             this.InitializeComponent();
             webBrowser.Navigate(string.Format("http://{0}:{1}", ip, port));
             long ret = 0;
-            Int64 handle2 = 0;
+            Int64 handle = 0;
             // 调用 DLL 接口
             ret = NativeMethods.P2PAPI_Initial();
             this.Closed += TV_Closed;
 
             // 调用获取
-            ret = NativeMethods.P2PAPI_CreateInstance(&handle2);
-            _handle = handle2;
+            ret = NativeMethods.P2PAPI_CreateInstance(&handle);
+            _handle = handle;
 
             String deviceId = "DEVICE_ID_PLACEHOLDER";
             String deviceName = "admin";
             String pwd = "PASSWORD_PLACEHOLDER";
-            ret = NativeMethods.P2PAPI_Connect(handle2, deviceId, deviceName, pwd);
+            ret = NativeMethods.P2PAPI_Connect(handle, deviceId, deviceName, pwd);
 
-            ret = NativeMethods.P2PAPI_StartVideo(handle2);
+            ret = NativeMethods.P2PAPI_StartVideo(handle);
 
 
             MessageBox.Show("ss");

@@ -271,13 +271,13 @@ namespace BelraLix
                         //此处要求回的是任务的状态，当返回值是STATE时
                         if (this.ListTaskEntity != null && this.ListTaskEntity.Count > 0)
                         {
-                            var results = e.ReceivedMessage;
+                            var message = e.ReceivedMessage;
                             // The device state reply is read from the text after its last '*',
                             // with '#' stripped; the remainder is a ';'-separated list of
                             // "taskId:state" pairs. For example, "...*12:1;15:0#" gives "12:1" and
                             // "15:0", so task 12 is shown on and task 15 off.
-                            string result1 = results.Substring(results.LastIndexOf("*")).Replace("*", "").Replace("#", "");
-                            var records = result1.Split(new char[] { ';' });
+                            string pairs = message.Substring(message.LastIndexOf("*")).Replace("*", "").Replace("#", "");
+                            var records = pairs.Split(new char[] { ';' });
                             if (records.Length == 0) return;
                             foreach (var result in records)
                             {

@@ -50,10 +50,10 @@ namespace BelraLix
             version = vers[vers.Length - 1];
             url = url + version;
             // The timeout is 30000 ms.
-            StringResult r = helper.HttpRequestData(url, 30000);
-            if (r.Result)
+            StringResult response = helper.HttpRequestData(url, 30000);
+            if (response.Result)
             {
-                var dict = JsonHelper.JsonDeserializeToDictionary(r.StringValue);   //JSON字符串生成字典
+                var dict = JsonHelper.JsonDeserializeToDictionary(response.StringValue);   //JSON字符串生成字典
                 // The first entry of the top-level JSON object is taken as the data section,
                 // whatever its key.
                 var data = dict.First().Value.ToString();     //取出data段的字符串
@@ -68,7 +68,7 @@ namespace BelraLix
                 ele.Value = downUrl;
                 doc.Save(FilePath);
                 // True only when the request succeeded and the link was written to the file.
-                result = r.Result;
+                result = response.Result;
             }
             return result;
         }

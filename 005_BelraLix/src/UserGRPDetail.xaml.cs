@@ -67,7 +67,7 @@ namespace BelraLix
             if (areaList == null) return;
             // The group's stored grants are read by GRPID; for a new group this is the default id,
             // and no child is matched unless the store returns areas for it.
-            List<AreaEntity> _lst=DataManager.GetGrpAuthAreaID(_entity.GRPID);
+            List<AreaEntity> grantedAreas=DataManager.GetGrpAuthAreaID(_entity.GRPID);
             if (areaList == null) return;
 
             // Only children (ParentAreaID above zero) take their check from the stored grants;
@@ -76,8 +76,8 @@ namespace BelraLix
             {
                 if (item.ParentAreaID > 0)
                 {
-                    var v = _lst.FirstOrDefault(ss => ss.AreaID == item.AreaID);
-                    if(v!=null)
+                    var granted = grantedAreas.FirstOrDefault(ss => ss.AreaID == item.AreaID);
+                    if(granted!=null)
                         {
                             item.IsChecked = true;
                     }
@@ -116,16 +116,16 @@ namespace BelraLix
                             // parent is forced off for a partial selection, the children the user
                             // checked are not cleared.
                             pentity.NotToChangeChildsCheckStatus = true;
-                            var newchild=pentity.Children.Where(ss=>ss.IsChecked).ToList();
-                            var nchild=pentity.Children.Where(ss=>!ss.IsChecked).ToList();
+                            var checkedChildren=pentity.Children.Where(ss=>ss.IsChecked).ToList();
+                            var uncheckedChildren=pentity.Children.Where(ss=>!ss.IsChecked).ToList();
                             // With some children checked and some not, the parent is cleared; with
                             // none checked it stays as it was.
-                            if (newchild == null || (newchild != null&&nchild!=null&&newchild.Count > 0 && nchild.Count > 0))
+                            if (checkedChildren == null || (checkedChildren != null&&uncheckedChildren!=null&&checkedChildren.Count > 0 && uncheckedChildren.Count > 0))
                             {
                                 if (pentity.IsChecked) pentity.IsChecked = false;
                             }
                             // When no child is left unchecked, the parent is checked.
-                            if (nchild == null||nchild.Count==0)
+                            if (uncheckedChildren == null||uncheckedChildren.Count==0)
                             {
                                 if (!pentity.IsChecked) pentity.IsChecked = true;
                             }
@@ -161,15 +161,15 @@ namespace BelraLix
         /// </summary>
         private void SaveButton_Click(object sender, RoutedEventArgs e)
         {
-            List<int> id = new List<int>();
+            List<int> areaIds = new List<int>();
             foreach (var item in _listTree)
             {
                 if (item.IsChecked)
-                    id.Add(item.AreaID);
-                foreach (var item2 in item.Children)
+                    areaIds.Add(item.AreaID);
+                foreach (var child in item.Children)
                 {
-                    if (item2.IsChecked)
-                        id.Add(item2.AreaID);
+                    if (child.IsChecked)
+                        areaIds.Add(child.AreaID);
                 }
             }
                 // A GRPID above zero means the group already exists and is updated; otherwise it
@@ -184,7 +184,7 @@ namespace BelraLix
                 }
                 // The grants are written with _entity.GRPID after the save, so a new group relies
                 // on the insert having set that id on the entity.
-                DataManager.InsertGRPAuth(_entity.GRPID, id);
+                DataManager.InsertGRPAuth(_entity.GRPID, areaIds);
                 // Setting DialogResult to true closes the window and makes ShowDialog return true
                 // to the list.
                 this.DialogResult = true;

@@ -102,8 +102,8 @@ namespace BelraLix
                 // and the add and delete actions below can change it directly.
                 this._userGRPEntityList.Clear();
 
-                var list1 = DataManager.GetUserGRPList(string.Empty, string.Empty);
-                list1.ForEach((UserGRPEntity a) =>
+                var groups = DataManager.GetUserGRPList(string.Empty, string.Empty);
+                groups.ForEach((UserGRPEntity a) =>
                 {
                     this._userGRPEntityList.Add(a);
                 });
@@ -128,7 +128,7 @@ namespace BelraLix
             // Menu items are found by position: 0 is add, 1 is the separator, 2 is edit and 3 is
             // delete, so changing the menu order in the XAML changes which items this handler
             // toggles.
-            MenuItem menuGetCardScene = sc.ContextMenu.Items.GetItemAt(0) as MenuItem;
+            MenuItem menuAdd = sc.ContextMenu.Items.GetItemAt(0) as MenuItem;
             MenuItem menuEdit = sc.ContextMenu.Items.GetItemAt(2) as MenuItem;
             MenuItem menuDel = sc.ContextMenu.Items.GetItemAt(3) as MenuItem;
             // Edit and delete are enabled once any row has been selected.
@@ -232,18 +232,18 @@ namespace BelraLix
         {
             try
             {
-                Button m = sender as Button;
-                UserGRPEntity entity = m.DataContext as UserGRPEntity;
+                Button button = sender as Button;
+                UserGRPEntity entity = button.DataContext as UserGRPEntity;
                 // Tag values in the XAML select the action: 1 edits, 2 deletes, 3 adds. The add
                 // button is in the header, where the DataContext is not a group.
-                short op = Int16.Parse(m.Tag.ToString());
+                short op = Int16.Parse(button.Tag.ToString());
 
                 if (op == 1)//编辑
                 {
-                    UserGRPDetail projectAddWindow = new UserGRPDetail(entity);
+                    UserGRPDetail detailWindow = new UserGRPDetail(entity);
                     // UserGRPDetail already saved the group and its grants when it returned true,
                     // so this update writes the same entity again.
-                    if (projectAddWindow.ShowDialog().Value)
+                    if (detailWindow.ShowDialog().Value)
                     {
                         DataManager.UpdateUserGRPEntity(entity);
                         this.paramerterHelper.ChangeDataVersion();
@@ -265,10 +265,10 @@ namespace BelraLix
                 {
                     UserGRPEntity newEntity = new UserGRPEntity();
                     newEntity.Name = string.Empty;
-                    UserGRPDetail projectAddWindow = new UserGRPDetail(newEntity);
+                    UserGRPDetail detailWindow = new UserGRPDetail(newEntity);
                     // The new group has already been inserted by the dialog, so this only bumps
                     // the version and shows the new row.
-                    if (projectAddWindow.ShowDialog().Value)
+                    if (detailWindow.ShowDialog().Value)
                     {
                         this.paramerterHelper.ChangeDataVersion();
                         _userGRPEntityList.Add(newEntity);

@@ -405,19 +405,19 @@ namespace BelraLix
                 }
                 else if (type == 3)
                 {
-                    UserEntity xxentity = new UserEntity();
-                    xxentity.UserName = string.Empty;
-                    xxentity.Password = string.Empty;
-                    var result = new UserDetail(xxentity);
-                    if (result.ShowDialog().Value)
+                    UserEntity newEntity = new UserEntity();
+                    newEntity.UserName = string.Empty;
+                    newEntity.Password = string.Empty;
+                    var model = new UserDetail(newEntity);
+                    if (model.ShowDialog().Value)
                     {
                         //先更新数据库.
-                        if (string.IsNullOrWhiteSpace(xxentity.UserName))
+                        if (string.IsNullOrWhiteSpace(newEntity.UserName))
                         {
                             MessageBox.Show("用户名称,不能为空.");
                             return;
                         }
-                        var sql = string.Format(" select count(*) from [User] where userName='{0}'", xxentity.UserName.Replace("'", "''"));
+                        var sql = string.Format(" select count(*) from [User] where userName='{0}'", newEntity.UserName.Replace("'", "''"));
                         var countResult = DbHelper.GetScalarObject(sql);
                         if (!countResult.Result)
                         {
@@ -433,7 +433,7 @@ namespace BelraLix
 
                         //在更新服务器端。
                         var paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
-                        string cmd1 = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "ADD", xxentity.UserName, Commons.MD5Encrypt(xxentity.Password), xxentity.UserType);
+                        string cmd1 = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "ADD", newEntity.UserName, Commons.MD5Encrypt(newEntity.Password), newEntity.UserType);
                         var _commonHelper1 = CommonHelper.Create();
 
                         SocketAsyncEventArgs args = new SocketAsyncEventArgs();
@@ -447,9 +447,9 @@ namespace BelraLix
                                 {
                                     try
                                     {
-                                        xxentity.ID = DataManager.InsertUserEntity(xxentity);
+                                        newEntity.ID = DataManager.InsertUserEntity(newEntity);
                                         paramerterHelper.ChangeDataVersion();
-                                        _userEntityList.Add(xxentity);
+                                        _userEntityList.Add(newEntity);
                                         string reMessage = args.Data.ToString();
                                         System.Console.WriteLine("reMessage:" + reMessage);
                                     }
