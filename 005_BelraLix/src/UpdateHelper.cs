@@ -63,9 +63,7 @@ namespace BelraLix
                 var doc = XElement.Load(FilePath);
                 // The first DownLoadUrl element receives the link. Load or First throw if the file
                 // or element is absent.
-                var eles = doc.Elements("DownLoadUrl").Select(c => c);
-                var ele = eles.First();
-                ele.Value = downUrl;
+                doc.Elements("DownLoadUrl").First().Value = downUrl;
                 doc.Save(FilePath);
                 // True only when the request succeeded and the link was written to the file.
                 result = response.Result;
@@ -81,14 +79,12 @@ namespace BelraLix
         /// </summary>
         public void CheckFile()
         {
-            var flag = System.IO.Directory.Exists(DirPath);
-            if (!flag)
+            if (!System.IO.Directory.Exists(DirPath))
             {
                 System.IO.Directory.CreateDirectory(DirPath);
             }
             // An existing file is left untouched, so values the updater wrote earlier are kept.
-            flag = System.IO.File.Exists(FilePath);
-            if (!flag)
+            if (!System.IO.File.Exists(FilePath))
             {
                 StringBuilder sb = new StringBuilder();
                 var playPath = System.Windows.Forms.Application.ExecutablePath;//更新文件中的地址

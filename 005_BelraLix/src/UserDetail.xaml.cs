@@ -65,8 +65,7 @@ namespace BelraLix
 
             // Group list comes from the same store as the group list control and fills the combo
             // by Name, with GRPID as the value.
-            List<UserGRPEntity> _groupList = DataManager.GetUserGRPList("", "");
-            cbbGroup.ItemsSource = _groupList;
+            cbbGroup.ItemsSource = DataManager.GetUserGRPList("", "");
             cbbGroup.SelectedIndex = 0;
         }
 

@@ -104,10 +104,9 @@ namespace BelraLix
                 {
                     foreach (var child in all)
                     {
-                        var areaEntity=child;
                         // The handler fires on any property change of a child, not only IsChecked,
                         // and recomputes the parent from all of its siblings each time.
-                        areaEntity.PropertyChanged += (send,pce)=>{
+                        child.PropertyChanged += (send,pce)=>{
                             var area=send as AreaEntity;
                              var pentity = _listTree.FirstOrDefault(ss => ss.AreaID ==area.ParentAreaID);
                         if (pentity != null)
