@@ -449,7 +449,7 @@ namespace BelraLix
         {
             // This relative path resolves against the process working directory, not the
             // executable directory.
-            DirectoryInfo dir = new DirectoryInfo(@"../../Image/bj");
+            DirectoryInfo dir = new DirectoryInfo(Commons.SkinFilePath);
             FileInfo[] files = dir.GetFiles();
 
             foreach (FileInfo file in files)
@@ -465,7 +465,7 @@ namespace BelraLix
                     {
                         Name = file.Name,
                         Format = ext,
-                        Uri = "../../Image/bj/" + file.Name,
+                        Uri = Commons.SkinFilePath + "/" + file.Name,
                         Size = (double)file.Length / 1024
 
 
