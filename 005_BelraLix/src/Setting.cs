@@ -449,7 +449,7 @@ namespace BelraLix
         {
             // This relative path resolves against the process working directory, not the
             // executable directory.
-            DirectoryInfo dir = new DirectoryInfo(@"../../Image/bj");
+            DirectoryInfo dir = new DirectoryInfo(Commons.SkinFilePath);
             FileInfo[] files = dir.GetFiles();
 
             foreach (FileInfo file in files)
@@ -465,7 +465,7 @@ namespace BelraLix
                     {
                         Name = file.Name,
                         Format = ext,
-                        Uri = "../../Image/bj/" + file.Name,
+                        Uri = Commons.SkinFilePath + "/" + file.Name,
                         Size = (double)file.Length / 1024
 
 
@@ -846,9 +846,9 @@ namespace BelraLix
         {
             try
             { 
-                string message1 = CommandHelper.GenerateGetDataVersionString();
-                Commun.SocketAsyncEventArgs saea1 = new SocketAsyncEventArgs();
-                saea1.Completed +=
+                string message = CommandHelper.GenerateGetDataVersionString();
+                Commun.SocketAsyncEventArgs saea = new SocketAsyncEventArgs();
+                saea.Completed +=
                     new SocketAsyncEventArgs.CompletedHander
                         ((e1) =>
                         {
@@ -863,7 +863,7 @@ namespace BelraLix
                                MessageBox.Show(App.Resource("DetectorDetail_OK"));
                             }
                         });
-                CommonHelper.Create().SendAsync(message1, saea1);
+                CommonHelper.Create().SendAsync(message, saea);
 
                 
             }

@@ -50,10 +50,10 @@ namespace BelraLix
             version = vers[vers.Length - 1];
             url = url + version;
             // The timeout is 30000 ms.
-            StringResult r = helper.HttpRequestData(url, 30000);
-            if (r.Result)
+            StringResult response = helper.HttpRequestData(url, 30000);
+            if (response.Result)
             {
-                var dict = JsonHelper.JsonDeserializeToDictionary(r.StringValue);   //JSON字符串生成字典
+                var dict = JsonHelper.JsonDeserializeToDictionary(response.StringValue);   //JSON字符串生成字典
                 // The first entry of the top-level JSON object is taken as the data section,
                 // whatever its key.
                 var data = dict.First().Value.ToString();     //取出data段的字符串
@@ -63,12 +63,10 @@ namespace BelraLix
                 var doc = XElement.Load(FilePath);
                 // The first DownLoadUrl element receives the link. Load or First throw if the file
                 // or element is absent.
-                var eles = doc.Elements("DownLoadUrl").Select(c => c);
-                var ele = eles.First();
-                ele.Value = downUrl;
+                doc.Elements("DownLoadUrl").First().Value = downUrl;
                 doc.Save(FilePath);
                 // True only when the request succeeded and the link was written to the file.
-                result = r.Result;
+                result = response.Result;
             }
             return result;
         }
@@ -81,14 +79,12 @@ namespace BelraLix
         /// </summary>
         public void CheckFile()
         {
-            var flag = System.IO.Directory.Exists(DirPath);
-            if (!flag)
+            if (!System.IO.Directory.Exists(DirPath))
             {
                 System.IO.Directory.CreateDirectory(DirPath);
             }
             // An existing file is left untouched, so values the updater wrote earlier are kept.
-            flag = System.IO.File.Exists(FilePath);
-            if (!flag)
+            if (!System.IO.File.Exists(FilePath))
             {
                 StringBuilder sb = new StringBuilder();
                 var playPath = System.Windows.Forms.Application.ExecutablePath;//更新文件中的地址

@@ -46,21 +46,21 @@ namespace BelraLix
                         var item = this.Resources["contextMenu"];
                         if (item is ContextMenu)
                         {
-                            lbTask.ContextMenu = item as ContextMenu;
+                            lbUser.ContextMenu = item as ContextMenu;
                         }
                     }
                     else
                     {
-                        lbTask.ContextMenu = null;
+                        lbUser.ContextMenu = null;
                     }
                 }
             };
-            this.Loaded += new RoutedEventHandler(SceneControl_Loaded);
+            this.Loaded += new RoutedEventHandler(UserListControl_Loaded);
         }
         /// <summary>
         /// Skipped in the designer, where the current user and the resources are not available.
         /// </summary>
-        void SceneControl_Loaded(object sender, RoutedEventArgs e)
+        void UserListControl_Loaded(object sender, RoutedEventArgs e)
         {
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
@@ -76,7 +76,7 @@ namespace BelraLix
                 var item = this.Resources["contextMenu"];
                 if (item is ContextMenu)
                 {
-                    lbTask.ContextMenu = item as ContextMenu;
+                    lbUser.ContextMenu = item as ContextMenu;
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace BelraLix
 
                     _userEntityList.Add(a);
                 });
-                lbTask.ItemsSource = _userEntityList;
+                lbUser.ItemsSource = _userEntityList;
             }
             catch (Exception exx)
             {
@@ -158,7 +158,7 @@ namespace BelraLix
                                     { }
                                 }
                             }
-                            lbTask.ItemsSource = _userEntityList;
+                            lbUser.ItemsSource = _userEntityList;
                         }));
                     }
                 }
@@ -172,7 +172,7 @@ namespace BelraLix
         #region 右键菜单创建
 
         //编辑菜单的时候.
-        private void lbScene_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void lbUser_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             var item = sender as ListBox;
             if (item.ContextMenu == null)
@@ -209,11 +209,11 @@ namespace BelraLix
         /// Keeps the last non-null selection. Clearing the selection does not reset
         /// _selectedEntity; deleting it from the menu does.
         /// </summary>
-        private void lbScene_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void lbUser_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (lbTask.SelectedItem != null)
+            if (lbUser.SelectedItem != null)
             {
-                _selectedEntity = lbTask.SelectedItem;
+                _selectedEntity = lbUser.SelectedItem;
             }
         }
 
@@ -405,19 +405,19 @@ namespace BelraLix
                 }
                 else if (type == 3)
                 {
-                    UserEntity xxentity = new UserEntity();
-                    xxentity.UserName = string.Empty;
-                    xxentity.Password = string.Empty;
-                    var result = new UserDetail(xxentity);
-                    if (result.ShowDialog().Value)
+                    UserEntity newEntity = new UserEntity();
+                    newEntity.UserName = string.Empty;
+                    newEntity.Password = string.Empty;
+                    var model = new UserDetail(newEntity);
+                    if (model.ShowDialog().Value)
                     {
                         //先更新数据库.
-                        if (string.IsNullOrWhiteSpace(xxentity.UserName))
+                        if (string.IsNullOrWhiteSpace(newEntity.UserName))
                         {
                             MessageBox.Show("用户名称,不能为空.");
                             return;
                         }
-                        var sql = string.Format(" select count(*) from [User] where userName='{0}'", xxentity.UserName.Replace("'", "''"));
+                        var sql = string.Format(" select count(*) from [User] where userName='{0}'", newEntity.UserName.Replace("'", "''"));
                         var countResult = DbHelper.GetScalarObject(sql);
                         if (!countResult.Result)
                         {
@@ -433,7 +433,7 @@ namespace BelraLix
 
                         //在更新服务器端。
                         var paramerterHelper = Application.Current.Resources["paramerterHelper"] as ParameterHelper;
-                        string cmd1 = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "ADD", xxentity.UserName, Commons.MD5Encrypt(xxentity.Password), xxentity.UserType);
+                        string cmd1 = CommandHelper.accessCommand((short)1, paramerterHelper.IMEI, "ADD", newEntity.UserName, Commons.MD5Encrypt(newEntity.Password), newEntity.UserType);
                         var _commonHelper1 = CommonHelper.Create();
 
                         SocketAsyncEventArgs args = new SocketAsyncEventArgs();
@@ -447,9 +447,9 @@ namespace BelraLix
                                 {
                                     try
                                     {
-                                        xxentity.ID = DataManager.InsertUserEntity(xxentity);
+                                        newEntity.ID = DataManager.InsertUserEntity(newEntity);
                                         paramerterHelper.ChangeDataVersion();
-                                        _userEntityList.Add(xxentity);
+                                        _userEntityList.Add(newEntity);
                                         string reMessage = args.Data.ToString();
                                         System.Console.WriteLine("reMessage:" + reMessage);
                                     }
