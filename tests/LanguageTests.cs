@@ -20,7 +20,7 @@ namespace BelraLix.Tests
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "BelraLix.sln")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            var src = Path.Combine(root, "005_BelraLix", "src");
+            var src = Path.Combine(root, "BelraLix", "src");
             var languageDir = Path.Combine(src, "Language");
 
             // Keys that some other XAML of the project defines (storyboards, styles, doubles) are not texts.
